@@ -44,6 +44,7 @@ public class HostageSavingSceneController : MonoBehaviour
 	void Start ()
 	{	
 		nextSecondlyUpdateTime = Time.time + 1.0f;		
+		Invoke ("TryToInsertHostageElements", 0.1f); // after TPSGameController.Start has found the spawn points
 	}
 	
 	// Update is called once per frame
