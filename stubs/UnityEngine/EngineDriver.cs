@@ -403,6 +403,23 @@ namespace UnityEngine
             return map[original];
         }
 
+        // Unity's serializer leaves no public string, array or list of a script null: they start empty.
+        internal static void InitSerializedFields(Component c)
+        {
+            for (Type t = c.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
+            {
+                if (t.Assembly == typeof(Object).Assembly) return;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(c) != null || f.IsInitOnly) continue;
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                }
+            }
+        }
+
         static bool IsEngineBase(Type t)
         {
             return t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour);

@@ -105,6 +105,7 @@ namespace UnityEngine
                 return m_Transform;
             }
             Component c = (Component)Activator.CreateInstance(componentType);
+            EngineDriver.InitSerializedFields(c);
             c.m_GameObject = this;
             m_Components.Add(c);
             if (c is UnityEngine.EventSystems.UIBehaviour) AddComponent(typeof(RectTransform));
