@@ -154,6 +154,9 @@ static class Program
         menu.maxEnemiesSlider = NewSlider("MaxEnemiesSlider", menu.quickMatchPanel.transform, 1, 7);
         menu.minEnemiesValText = Widget<Text>("MinEnemiesValText", menu.quickMatchPanel.transform);
         menu.maxEnemiesValText = Widget<Text>("MaxEnemiesValText", menu.quickMatchPanel.transform);
+        menu.musicVolumeSlider.onValueChanged.AddListener(v => menu.MusicVolumeChanged());
+        menu.minEnemiesSlider.onValueChanged.AddListener(v => menu.MinEnemiesChanged());
+        menu.maxEnemiesSlider.onValueChanged.AddListener(v => menu.MaxEnemiesChanged());
         menu.cameraAutoRotateToggle = Widget<Toggle>("CameraAutoRotateToggle", settings);
         menu.autoAimToggle = Widget<Toggle>("AutoAimToggle", settings);
         menu.showFPSToggle = Widget<Toggle>("ShowFPSToggle", settings);

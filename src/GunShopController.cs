@@ -45,14 +45,10 @@ public class GunShopController : MonoBehaviour {
     //Stat Bars--------------------------------------------
     private float maxRange = 150;
     /// <summary>
-    /// maxRange and maxDamage are reset to 1 on every UpdateScreen when a SceneLoader exists, so
-    /// these starting values only apply without one.
+    /// maxRange, maxDamage and maxNoise are reset to 1 on every UpdateScreen when a SceneLoader
+    /// exists, so these starting values only apply without one.
     /// </summary>
     private float maxDamage = 400;
-    /// <summary>
-    /// maxNoise is never reset, so it only grows; with no louder gun the noise bar is scaled
-    /// against 150.
-    /// </summary>
     private float maxNoise = 150;
     public Image rangeBar;
     public Image damageBar;
@@ -231,6 +227,7 @@ public class GunShopController : MonoBehaviour {
             // bar scale of 0.5.
             this.maxDamage = 1;
             this.maxRange = 1;
+            this.maxNoise = 1;
             for (int i=0; i<SceneLoader.instance.gunItems.Length; i++) {
                 //a gun item
                 if (gunModels[currentLookedGunIndex].name.Equals(SceneLoader.instance.gunItems[i].id)) {

@@ -272,11 +272,11 @@ public class Mover : MonoBehaviour {
 			anim.ResetTrigger("Jump");
 		}
 		
-		if(meTPS)
-		if(meTPS.ridingHorse)
-		if(meTPS.ridingHorse.manPoint)
-		if(meTPS.ridingHorse.myBody)
-		if(meTPS.ridingHorse.anim)
+		if(meTPS
+		&& meTPS.ridingHorse
+		&& meTPS.ridingHorse.manPoint
+		&& meTPS.ridingHorse.myBody
+		&& meTPS.ridingHorse.anim)
 		{
 			// While riding, the rider is pulled toward the horse's manPoint. When the remaining
 			// gap fits in one step the rider snaps onto it.

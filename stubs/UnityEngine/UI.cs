@@ -14,6 +14,7 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.UI
 {
     using UnityEngine.EventSystems;
+    using UnityEngine.Events;
 
     public class Graphic : UIBehaviour
     {
@@ -69,15 +70,33 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        float m_Value;
+        float m_Value, m_MinValue, m_MaxValue = 1f;
 
-        public float minValue { get; set; } = 0f;
-        public float maxValue { get; set; } = 1f;
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; this.value = m_Value; }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; this.value = m_Value; }
+        }
+
+        // Like Unity, a changed value (from code too) calls the handlers wired to onValueChanged.
+        public UnityEvent<float> onValueChanged { get; set; } = new UnityEvent<float>();
 
         public float value
         {
             get { return m_Value; }
-            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
+            set
+            {
+                float v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == m_Value) return;
+                m_Value = v;
+                onValueChanged.Invoke(v);
+            }
         }
     }
 }

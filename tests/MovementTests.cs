@@ -1,0 +1,213 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The player's movement, falls, horse riding and the player effects of triggers.
+public class MovementTests : GameTest
+{
+    // A horse on WallsLayer standing at position, 1.5 high, with its saddle (manPoint) on top.
+    internal static RideableHorse Horse(Vector3 position)
+    {
+        GameObject go = Box("Horse", "WallsLayer", position + new Vector3(0, 0.75f, 0), new Vector3(1, 1.5f, 2));
+        RideableHorse h = go.AddComponent<RideableHorse>();
+        h.manPoint = Child("Saddle", go.transform, new Vector3(0, 0.9f, 0));
+        h.myBody = go.AddComponent<Rigidbody>();
+        h.anim = go.AddComponent<Animator>();
+        return h;
+    }
+
+    // The body in the air at height, falling, then on the ground at y, frame by frame as physics would.
+    static void Land(GameScene s, float height, float y = 0)
+    {
+        Rigidbody body = s.playerObject.GetComponent<Rigidbody>();
+        s.playerObject.transform.position = new Vector3(0, height, 5);
+        body.velocity = new Vector3(0, -10, 0);
+        Frames(1);
+        s.playerObject.transform.position = new Vector3(0, y, 5);
+        body.velocity = Vector3.zero;
+        Frames(1);
+    }
+
+    [Fact]
+    public void RunningMovesToTheDestinationFootstepsDrawEnemiesAndJumpLaunches()
+    {
+        GameScene s = Gameplay();
+        Enemy e = SpawnEnemy(EnemyPrefab(), new Vector3(-6, 0, 0), new Vector3(-20, 0, 0));
+        s.Start();
+        Mover m = s.playerMover;
+        m.destinationPoint = new Vector3(0, 0, 50);
+        m.movemode = Mover.MOVEMODE_RUN;
+        Frames(20);
+
+        Assert.Equal(m.speed, m.motionSpeed);
+        Assert.True(s.player.anim.GetBool("isMoving"));
+        Assert.True(s.playerObject.transform.position.z > 1);
+        m.RunningFootHit();
+        Assert.True((e.myAgent.destination - s.playerObject.transform.position).magnitude < 3);
+
+        m.JumpButtonClicked();
+        Assert.True(s.player.anim.GetBool("Jump"));
+        m.JumpStarted();
+        m.TryJumping();
+        Assert.Equal(Mathf.Sqrt(2 * 9.81f), s.playerObject.GetComponent<Rigidbody>().velocity.y, 3);
+        Assert.True(m.isJumping);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void JumpAtALedgeClimbsUpUntilClimbEnded()
+    {
+        GameScene s = Gameplay();
+        Box("Wall", "WallsLayer", new Vector3(0, 1, 1.5f), new Vector3(2, 2, 1));
+        s.playerMover.climbPoint = Child("ClimbPoint", s.playerObject.transform, new Vector3(0, 2.5f, 1.2f));
+        s.Start();
+        Mover m = s.playerMover;
+        Rigidbody body = s.playerObject.GetComponent<Rigidbody>();
+
+        m.JumpButtonClicked();
+        Assert.True(m.isInClimbingState);
+        Assert.True(s.player.anim.GetBool("isClimbing"));
+        Assert.False(body.useGravity);
+        Frames(10);
+        Assert.Equal(0.2f, s.playerObject.transform.position.y, 3);
+        Assert.Equal(0.2f, s.playerObject.transform.position.z, 3);
+
+        m.ClimbEnded();
+        Assert.False(m.isInClimbingState);
+        Assert.True(body.useGravity);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void WalkAndSneakSpeeds()
+    {
+        GameScene s = Gameplay();
+        s.Start();
+        Mover m = s.playerMover;
+        m.destinationPoint = new Vector3(0, 0, 50);
+        m.movemode = Mover.MOVEMODE_WALK;
+        Frames(10);
+        Assert.Equal(m.walkSpeed, m.motionSpeed);
+        Assert.True(s.player.anim.GetBool("isWalking"));
+
+        s.player.CrouchButtonClicked();
+        m.movemode = Mover.MOVEMODE_RUN;
+        Frames(10);
+        Assert.Equal(m.sneakSpeed, m.motionSpeed);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void LandingFromAboveFourAndAHalfMetersCripplesAndFallsHurtAboveSafeHeight()
+    {
+        GameScene s = Gameplay();
+        s.Start();
+        Mover m = s.playerMover;
+
+        Land(s, 4);
+        Assert.False(m.isCrippled);
+        Assert.Equal(85f, s.playerHittable.hitPoints, 3);
+
+        Land(s, 6);
+        Assert.True(m.isCrippled);
+        Assert.True(s.player.anim.GetBool("Fall"));
+        Assert.Equal(50f, s.playerHittable.hitPoints, 3);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void LandingOnHorseSeatsRiderHorseRunsAndDismountWaitsBelowFive()
+    {
+        GameScene s = Gameplay();
+        RideableHorse horse = Horse(new Vector3(0, 0, 5));
+        s.Start();
+        TheGame.instance.horseRidingSkillLevel = 1;
+        Mover m = s.playerMover;
+        Rigidbody body = s.playerObject.GetComponent<Rigidbody>();
+
+        Land(s, 3, 1.6f);
+        Assert.Same(horse, s.player.ridingHorse);
+        Assert.True(body.isKinematic);
+        m.destinationPoint = new Vector3(0, 0, 100);
+        m.movemode = Mover.MOVEMODE_RUN;
+        Seconds(1.4f);
+        Assert.Equal(horse.manPoint.transform.position, s.playerObject.transform.position);
+        Assert.True(horse.currentSpeed > 6);
+        Assert.Equal(horse.currentSpeed, horse.myBody.velocity.z, 3);
+
+        m.JumpButtonClicked();
+        Frames(1);
+        Assert.Same(horse, s.player.ridingHorse);
+        Seconds(0.5f);
+        Assert.Null(s.player.ridingHorse);
+        Assert.False(m.willExitHorse);
+        Assert.False(body.isKinematic);
+        Assert.False(s.player.anim.GetBool("isOnHorse"));
+        Assert.Equal(0f, horse.currentSpeed);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void SymmetricTriggerAppliesEffectsOnEnterAndReversesThemOnExit()
+    {
+        GameScene s = Gameplay();
+        s.player.jumpButton = Widget<Button>("Jump");
+        GameObject door = new GameObject("Door");
+        door.SetActive(false);
+        GameObject zone = Box("Zone", "Default", new Vector3(0, 1, 10), new Vector3(4, 2, 4));
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.AddComponent<SymmetricTrigger>();
+        Triggerer t = zone.AddComponent<Triggerer>();
+        t.objectToActivate = door;
+        t.willDisableRunning = true;
+        t.willDisableJump = true;
+        t.willDisableGunAtHand = true;
+        s.Start();
+
+        s.playerObject.transform.position = new Vector3(0, 0, 10);
+        Frames(1);
+        Assert.True(door.activeSelf);
+        Assert.True(s.player.runDisabled);
+        Assert.False(s.player.jumpButton.gameObject.activeSelf);
+        Assert.False(s.playerGunner.myGunAH.gameObject.activeSelf);
+
+        s.playerObject.transform.position = Vector3.zero;
+        Frames(1);
+        Assert.False(door.activeSelf);
+        Assert.False(s.player.runDisabled);
+        Assert.True(s.player.jumpButton.gameObject.activeSelf);
+        Assert.True(s.playerGunner.myGunAH.gameObject.activeSelf);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void TimedPauserMessagePausesUntilTheButtonAndPerformsItsTriggerer()
+    {
+        Loader();
+        GameScene s = Gameplay();
+        s.player.pauserPanel = new GameObject("Pauser");
+        s.player.pauserText = Widget<Text>("PauserText", s.player.pauserPanel.transform);
+        GameObject door = new GameObject("Door");
+        door.SetActive(false);
+        GameObject tutorial = new GameObject("Tutorial");
+        TimedPauserMessage pauser = tutorial.AddComponent<TimedPauserMessage>();
+        pauser.appearTime = 1;
+        pauser.willPauseTheScreen = true;
+        tutorial.AddComponent<Triggerer>().objectToActivate = door;
+        s.Start();
+
+        Seconds(1.1f);
+        Assert.Equal(0f, Time.timeScale);
+        Assert.Equal("Message", s.player.pauserText.text);
+        Assert.True(door.activeSelf);
+        Assert.False(tutorial);
+        float pausedAt = Time.time;
+        Frames(5);
+        Assert.Equal(pausedAt, Time.time);
+
+        s.player.PauserButtonClicked();
+        Assert.Equal(1f, Time.timeScale);
+        Assert.False(s.player.pauserPanel.activeSelf);
+        Assert.Empty(EngineDriver.Errors);
+    }
+}
