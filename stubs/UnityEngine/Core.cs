@@ -27,8 +27,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
 
         public static float fixedDeltaTime
         {
@@ -48,16 +46,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
-        }
-
-        public static void LogError(object message)
-        {
-            Console.WriteLine("Error: " + message);
         }
     }
 

@@ -113,26 +113,12 @@ namespace UnityEngine
             m_Invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return m_Invokes.Exists(i => i.target == (object)target && i.method == method);
-        }
-
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Coroutine co = new Coroutine { owner = owner };
             co.stack.Push(routine);
             m_Coroutines.Add(co);
             Advance(co);
-            return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in m_Coroutines)
-            {
-                if (co.owner == (object)owner) co.done = true;
-            }
         }
 
         static void Advance(Coroutine co)
@@ -162,7 +148,6 @@ namespace UnityEngine
                     co.stack.Push((IEnumerator)top.Current);
                     continue;
                 }
-                if (top.Current is WaitForSeconds) co.resumeAt = Time.time + ((WaitForSeconds)top.Current).seconds;
                 return;
             }
             co.done = true;
@@ -228,11 +213,9 @@ namespace UnityEngine
         // LateUpdate, end-of-frame destroys, then a pending scene load.
         public static void Step(float dt)
         {
-            Time.unscaledDeltaTime = dt;
             Time.unscaledTime += dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
 
             foreach (MonoBehaviour mb in m_PendingStarts.ToArray())
             {
@@ -268,8 +251,7 @@ namespace UnityEngine
 
             foreach (Coroutine co in m_Coroutines.ToArray())
             {
-                if (co.done || co.owner.m_Destroyed || !co.owner.gameObject.activeInHierarchy || co.resumeAt > Time.time) continue;
-                co.resumeAt = 0f;
+                if (co.done || co.owner.m_Destroyed || !co.owner.gameObject.activeInHierarchy) continue;
                 Advance(co);
             }
             m_Coroutines.RemoveAll(co => co.done);
@@ -494,8 +476,7 @@ namespace UnityEngine
             m_Touching.Clear();
             m_PendingScene = null;
             SceneManager.ClearHandlers();
-            Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = 0f;
-            Time.frameCount = 0;
+            Time.time = Time.deltaTime = Time.unscaledTime = 0f;
             Time.m_TimeScale = 1f;
             Time.m_FixedDeltaTime = 0.02f;
             QualitySettings.m_Level = 5;

@@ -21,12 +21,6 @@ namespace UnityEngine
             m_Bools[name] = value;
         }
 
-        public float GetFloat(string name)
-        {
-            float v;
-            return m_Floats.TryGetValue(name, out v) ? v : 0f;
-        }
-
         public void SetFloat(string name, float value)
         {
             m_Floats[name] = value;
@@ -65,11 +59,10 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public bool loop { get; set; }
 
         public bool isPlaying
         {
-            get { return m_Playing && (loop || clip == null || Time.unscaledTime - m_PlayStartedAt < clip.length); }
+            get { return m_Playing && (clip == null || Time.unscaledTime - m_PlayStartedAt < clip.length); }
         }
 
         public void Play()

@@ -131,11 +131,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return m_GameObject.CompareTag(tag);
-        }
-
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
@@ -219,38 +214,13 @@ namespace UnityEngine
         {
             EngineDriver.CancelInvokes(this, methodName);
         }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineDriver.IsInvoking(this, methodName);
-        }
-
-        public Coroutine StartCoroutine(IEnumerator routine)
-        {
-            return EngineDriver.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineDriver.StopCoroutines(this);
-        }
     }
 
-    public sealed class Coroutine
+    // A running IEnumerator Start: resumed once a frame after each yield.
+    internal sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal float resumeAt;
         internal bool done;
-    }
-
-    public sealed class WaitForSeconds
-    {
-        internal float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
     }
 }

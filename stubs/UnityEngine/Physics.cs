@@ -155,7 +155,6 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool detectCollisions { get; set; } = true;
         public float drag { get; set; }
-        public float mass { get; set; } = 1f;
 
         public Vector3 position
         {
@@ -181,7 +180,7 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force)
         {
-            velocity += force / mass * Time.fixedDeltaTime;
+            velocity += force * Time.fixedDeltaTime;
         }
     }
 

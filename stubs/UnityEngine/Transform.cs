@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 m_LocalPosition;
         Quaternion m_LocalRotation = Quaternion.identity;
@@ -111,16 +111,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount
-        {
-            get { return m_Children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return m_Children[index];
-        }
-
         public Transform Find(string n)
         {
             foreach (Transform child in m_Children)
@@ -128,11 +118,6 @@ namespace UnityEngine
                 if (child.gameObject.name == n) return child;
             }
             return null;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_Children.ToArray().GetEnumerator();
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -145,11 +130,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (p - position);
             Vector3 s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
-        }
-
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
         }
 
         public void LookAt(Vector3 worldPosition)
