@@ -37,11 +37,11 @@ public class MovementTests : GameTest
         Mover m = s.playerMover;
         m.destinationPoint = new Vector3(0, 0, 50);
         m.movemode = Mover.MOVEMODE_RUN;
-        Frames(20);
+        Frames(60);
 
         Assert.Equal(m.speed, m.motionSpeed);
         Assert.True(s.player.anim.GetBool("isMoving"));
-        Assert.True(s.playerObject.transform.position.z > 1);
+        Assert.True(s.playerObject.transform.position.z > 5);
         m.RunningFootHit();
         Assert.True((e.myAgent.destination - s.playerObject.transform.position).magnitude < 3);
 
