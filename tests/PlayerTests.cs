@@ -395,6 +395,44 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void HudButtonsSetTheModesTheGameReads()
+    {
+        Loader();
+        SaveWithCompleted("Scenes/RamiTekkeScene");
+        GameScene s = Gameplay();
+        s.player.mapTargetPrefab = Prefab("MapTarget");
+        MissionStarter shop = Marker("Scenes/GunShopScene", "Scenes/RamiTekkeScene", new Vector3(30, 0, 0));
+        shop.isWeaponShop = true;
+        s.Start();
+        s.controller.missionStarterWhichHasIntel = shop;
+        s.player.MapButtonClicked();
+        Assert.True(s.player.isOnMapMode);
+        Assert.Equal(new Vector3(30, 0, 0), GameObject.Find("MapTarget(Clone)").transform.position);
+        Assert.Equal(LocalizationManager.instance.GetLocalizedValue("weapon_shop"), s.player.notificationText.text);
+
+        s.player.EyeButtonClicked();
+        s.playerMover.motionSpeed = 5;
+        s.playerMover.RunningFootHit();
+        Assert.False(s.player.isOnEyeMode);
+
+        Animator anim = s.player.anim;
+        s.player.DipcikButtonClicked();
+        s.playerGunner.targetHittable = Block(10);
+        Seconds(0.5f);
+        Assert.False(anim.GetBool("isShooting"));
+        Seconds(1);
+        Assert.True(anim.GetBool("isShooting"));
+
+        s.player.KnifeSelectButtonClicked();
+        Assert.False(s.playerGunner.myGunAH.gameObject.activeSelf);
+        s.player.GunSelectButtonClicked();
+        Assert.True(s.playerGunner.myGunAH.gameObject.activeSelf && anim.GetBool("isPullingGun") && !s.player.isOnKnifeMode);
+        Seconds(1);
+        Assert.False(anim.GetBool("isPullingGun"));
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
     public void ConsoleCommandsChangeThePlayersAkceAndGun()
     {
         Loader();
