@@ -39,10 +39,6 @@ public class GPGController : MonoBehaviour, RealTimeMultiplayerListener
 
     void Start()
     {
-        if (instance != this)
-        {
-            return;
-        }
         RequestInterstitial();
     }
 
@@ -91,15 +87,8 @@ public class GPGController : MonoBehaviour, RealTimeMultiplayerListener
 
     public void OnRoomConnected(bool success)
     {
+        Debug.Log("Room connected: " + success);
         showingWaitingRoom = false;
-        if (success)
-        {
-            Debug.Log("Room connected");
-        }
-        else
-        {
-            Debug.Log("Room setup failed");
-        }
     }
 
     public void OnLeftRoom()

@@ -72,20 +72,13 @@ public class LocalizationManager : MonoBehaviour
 
 		if(File.Exists(filePath))
 		{
-			try
+			string dataAsJson = File.ReadAllText(filePath);
+			LocalizationData loadedData = JsonUtility.FromJson<LocalizationData>(dataAsJson);
+			for(int i = 0; i < loadedData.items.Length; i++)
 			{
-				string dataAsJson = File.ReadAllText(filePath);
-				LocalizationData loadedData = JsonUtility.FromJson<LocalizationData>(dataAsJson);
-				for(int i = 0; i < loadedData.items.Length; i++)
-				{
-					localizedText[loadedData.items[i].key] = loadedData.items[i].value;
-				}
-				Debug.Log("Localized text loaded from " + fileName + ": " + localizedText.Count + " entries");
+				localizedText[loadedData.items[i].key] = loadedData.items[i].value;
 			}
-			catch(Exception e)
-			{
-				Debug.Log("Localized text file can't be read: " + filePath + " (" + e.Message + ")");
-			}
+			Debug.Log("Localized text loaded from " + fileName + ": " + localizedText.Count + " entries");
 		}
 		else
 		{

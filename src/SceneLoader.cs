@@ -32,17 +32,8 @@ public class SceneLoader : MonoBehaviour
 
     void Awake()
     {
-        if (instance == null)
-        {
-            instance = this;
-            DontDestroyOnLoad(gameObject);
-        }
-        else if (instance != this)
-        {
-            // The startup scene is loaded again (console reset) while the kept one still lives.
-            Debug.Log("SceneLoader already exists, removing the new one");
-            Destroy(this);
-        }
+        instance = this;
+        DontDestroyOnLoad(gameObject);
     }
 
     public void LoadScene(string scenePath)
@@ -71,11 +62,6 @@ public class SceneLoader : MonoBehaviour
     /// </summary>
     public void MarkChaptersAndMissions()
     {
-        if (TheGame.instance == null)
-        {
-            Debug.Log("TheGame instance is null, chapters are not marked");
-            return;
-        }
         for (int i = 0; i < chapters.Length; i++)
         {
             Chapter chapter = chapters[i];
@@ -104,22 +90,12 @@ public class SceneLoader : MonoBehaviour
     /// </summary>
     public void SetCurrentGunItemFromThaGameInfo()
     {
-        currentGunItem = null;
-        if (gunItems.Length == 0)
+        for (int i = 0; i < gunItems.Length; i++)
         {
-            Debug.Log("No gun items");
-            return;
-        }
-
-        if (TheGame.instance != null)
-        {
-            for (int i = 0; i < gunItems.Length; i++)
+            if (gunItems[i].id == TheGame.instance.lastUsedGunItemID)
             {
-                if (gunItems[i].id == TheGame.instance.lastUsedGunItemID)
-                {
-                    currentGunItem = gunItems[i];
-                    return;
-                }
+                currentGunItem = gunItems[i];
+                return;
             }
         }
         for (int i = 0; i < gunItems.Length; i++)
@@ -130,6 +106,6 @@ public class SceneLoader : MonoBehaviour
                 return;
             }
         }
-        currentGunItem = gunItems[0];
+        currentGunItem = gunItems.Length > 0 ? gunItems[0] : null;
     }
 }

@@ -118,27 +118,7 @@ public class TheGame
             return false;
         }
 
-        // An older save may miss fields or hold shorter chapter arrays.
-        if (completedScenes == null)
-        {
-            completedScenes = new List<string>();
-        }
-        if (purchasedGuns == null)
-        {
-            purchasedGuns = new List<string>();
-        }
-        if (lastEnteredSceneFileName == null)
-        {
-            lastEnteredSceneFileName = "";
-        }
-        if (lastUsedGunItemID == null)
-        {
-            lastUsedGunItemID = "";
-        }
-        if (cloudSlotName == null || cloudSlotName.Length == 0)
-        {
-            cloudSlotName = DEFAULT_CLOUD_SLOT_NAME;
-        }
+        // An older save may hold shorter chapter arrays.
         chapterGangsCleared = GrowChapterArray(chapterGangsCleared);
         chapterParkoursDone = GrowChapterArray(chapterParkoursDone);
         chapterRelicsFound = GrowChapterArray(chapterRelicsFound);
@@ -147,10 +127,6 @@ public class TheGame
 
     private int[] GrowChapterArray(int[] counts)
     {
-        if (counts == null)
-        {
-            return new int[CHAPTER_SLOT_COUNT];
-        }
         if (counts.Length < CHAPTER_SLOT_COUNT)
         {
             System.Array.Resize(ref counts, CHAPTER_SLOT_COUNT);
@@ -164,15 +140,7 @@ public class TheGame
     public void SaveTheGame(bool saveToCloud)
     {
         string json = JsonUtility.ToJson(this, true);
-        try
-        {
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(GetSaveFilePath(), json);
-        }
-        catch (System.Exception e)
-        {
-            Debug.Log("Save failed: " + e.Message);
-        }
+        File.WriteAllText(GetSaveFilePath(), json);
 
         if (saveToCloud)
         {
@@ -196,29 +164,15 @@ public class TheGame
         savedGameClient.OpenWithAutomaticConflictResolution(slotName, DataSource.ReadCacheOrNetwork, ConflictResolutionStrategy.UseLongestPlaytime,
             (SavedGameRequestStatus status, ISavedGameMetadata metadata) =>
             {
-                if (status == SavedGameRequestStatus.Success)
-                {
-                    SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder()
-                        .WithUpdatedPlayedTime(playedTime)
-                        .WithUpdatedDescription("Saved at " + System.DateTime.Now)
-                        .Build();
-                    savedGameClient.CommitUpdate(metadata, update, data,
-                        (SavedGameRequestStatus commitStatus, ISavedGameMetadata committedMetadata) =>
-                        {
-                            if (commitStatus == SavedGameRequestStatus.Success)
-                            {
-                                Debug.Log("Saved to cloud slot: " + slotName);
-                            }
-                            else
-                            {
-                                Debug.Log("Cloud commit failed: " + commitStatus);
-                            }
-                        });
-                }
-                else
-                {
-                    Debug.Log("Cloud slot can't be opened: " + status);
-                }
+                SavedGameMetadataUpdate update = new SavedGameMetadataUpdate.Builder()
+                    .WithUpdatedPlayedTime(playedTime)
+                    .WithUpdatedDescription("Saved at " + System.DateTime.Now)
+                    .Build();
+                savedGameClient.CommitUpdate(metadata, update, data,
+                    (SavedGameRequestStatus commitStatus, ISavedGameMetadata committedMetadata) =>
+                    {
+                        Debug.Log("Saved to cloud slot " + slotName + ": " + commitStatus);
+                    });
             });
     }
 
@@ -236,24 +190,9 @@ public class TheGame
         PlayGamesPlatform.Instance.SavedGame.ShowSelectSavedGameUI("Save the game", 4, true, true,
             (SelectUIStatus status, ISavedGameMetadata metadata) =>
             {
-                if (status == SelectUIStatus.SavedGameSelected)
-                {
-                    if (metadata != null && metadata.Filename != null && metadata.Filename.Length > 0)
-                    {
-                        cloudSlotName = metadata.Filename;
-                    }
-                    else
-                    {
-                        // A new slot was asked for.
-                        cloudSlotName = DEFAULT_CLOUD_SLOT_NAME + "_" + System.DateTime.Now.Ticks;
-                    }
-                    Debug.Log("Cloud slot selected: " + cloudSlotName);
-                    SaveTheGame(true);
-                }
-                else
-                {
-                    Debug.Log("No cloud slot selected: " + status);
-                }
+                cloudSlotName = metadata.Filename;
+                Debug.Log("Cloud slot selected: " + cloudSlotName);
+                SaveTheGame(true);
             });
     }
 
@@ -268,10 +207,6 @@ public class TheGame
 
     public void addToCompletedScenes(string scenePath)
     {
-        if (scenePath == null || scenePath.Length == 0)
-        {
-            return;
-        }
         if (!completedScenes.Contains(scenePath))
         {
             completedScenes.Add(scenePath);
@@ -289,10 +224,6 @@ public class TheGame
 
     public void addToPurchasedGuns(string gunItemId)
     {
-        if (gunItemId == null || gunItemId.Length == 0)
-        {
-            return;
-        }
         if (!purchasedGuns.Contains(gunItemId))
         {
             purchasedGuns.Add(gunItemId);

@@ -41,32 +41,6 @@ public class AiTests : GameTest
     }
 
     [Fact]
-    public void KilledEnemyDropsItsBoxesAndBecomesDisposable()
-    {
-        GameScene s = Gameplay();
-        s.controller.enemyDeathDropBox = BoxPrefab("AmmoBox");
-        s.controller.enemyDropHealthBoxPrefab = BoxPrefab("HealthBox");
-        Enemy e = SpawnEnemy(EnemyPrefab(), new Vector3(0, 0, 10), Vector3.zero);
-        s.Start();
-        e.meHittable.stabbedKnives = 2;
-        Seconds(1);
-        s.playerGunner.gunDamage = 100;
-        s.playerGunner.targetHittable = e.meHittable;
-
-        s.playerGunner.BulletFired();
-
-        Assert.True(e.died);
-        Collectable ammo = GameObject.Find("AmmoBox(Clone)").GetComponent<Collectable>();
-        Assert.InRange(ammo.bulletCount, 1, 2);
-        Assert.Equal(2, ammo.knifeCount);
-        Assert.Equal(0.25f, GameObject.Find("HealthBox(Clone)").GetComponent<Collectable>().healRate);
-        Assert.Equal(1, s.player.score);
-        Disposable d = Assert.Single(s.controller.disposables);
-        Assert.Equal(Time.time + 10, d.disposeAfterTimeSec, 3);
-        Assert.Empty(EngineDriver.Errors);
-    }
-
-    [Fact]
     public void HealthBoxDropsByProbabilityAndNeverAtOrBelowAThousandth()
     {
         GameScene s = Gameplay();

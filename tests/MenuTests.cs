@@ -124,6 +124,7 @@ public class MenuTests : GameTest
         Assert.Equal(0, TheGame.instance.akce);
         Assert.Empty(TheGame.instance.completedScenes);
         Assert.Equal("Scenes/MainMenuScene", SceneManager.GetActiveScene().path);
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -140,6 +141,7 @@ public class MenuTests : GameTest
             CultureInfo.CurrentUICulture = culture;
         }
         Assert.Equal("1. Bölüm", LocalizationManager.instance.GetLocalizedValue("ch1_name"));
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -183,6 +185,7 @@ public class MenuTests : GameTest
         TheGame.instance.chapterGangsCleared[0] = 1;
         menu.PreviousChapterButtonClicked();
         Assert.Equal(1, menu.currentMission);
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -298,6 +301,7 @@ public class MenuTests : GameTest
         Assert.Equal("2", menu.maxEnemiesValText.text);
         Assert.Equal(2, TheGame.instance.maxEnemiesPref);
         Assert.Equal(2, TheGame.instance.minEnemiesPref);
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -315,23 +319,6 @@ public class MenuTests : GameTest
         menu.ExitButtonClicked();
         menu.SureExitButtonClicked();
         Assert.True(EngineDriver.QuitRequested);
-    }
-
-    [Fact]
-    public void StoryScene_LoadsTheNextScene()
-    {
-        Loader();
-        GameObject go = Inactive("StorySceneController");
-        StorySceneController story = go.AddComponent<StorySceneController>();
-        story.nextSceneToLoad = "Scenes/CiftlikScene";
-        story.loadingWheel = Inactive("LoadingWheel", go.transform);
-        go.SetActive(true);
-        Frames(1);
-        story.LoadTheNextScene();
-        Assert.True(story.loadingWheel.activeSelf);
-        Frames(1);
-        Assert.Equal("Scenes/CiftlikScene", SceneManager.GetActiveScene().path);
-        Assert.True(SceneLoader.instance.isOnMainMap);
         Assert.Empty(EngineDriver.Errors);
     }
 
@@ -348,5 +335,6 @@ public class MenuTests : GameTest
         Frames(1);
         Assert.Equal("Chapter 1", titleText.text);
         Assert.Equal("no_such_key", otherText.text);
+        Assert.Empty(EngineDriver.Errors);
     }
 }

@@ -237,6 +237,7 @@ public class OnlineTests : GameTest
         Frames(1);
 
         story.LoadTheNextScene();
+        Assert.True(story.loadingWheel.activeSelf);
         Assert.Equal(1, Interstitial.ShownCount);
         Frames(1);
         Assert.Equal("Scenes/CiftlikScene", SceneManager.GetActiveScene().path);

@@ -71,14 +71,19 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
-    public void PlayerShotKillsEnemyOnMainMapWithRewardsScoreAndNotification()
+    public void PlayerShotKillsEnemyWithRewardsScoreNotificationDropsAndDisposable()
     {
         Loader().isOnMainMap = true;
         GameScene s = Gameplay();
         s.controller.akcePerKilledEnemy = 10;
         s.controller.experPerKilledEnemy = 2;
+        s.controller.enemyDeathDropBox = Prefab("AmmoBox");
+        s.controller.enemyDropHealthBoxPrefab = Prefab("HealthBox");
+        s.controller.enemyDeathDropBox.AddComponent<Collectable>();
+        s.controller.enemyDropHealthBoxPrefab.AddComponent<Collectable>();
         Enemy e = SpawnEnemy(EnemyPrefab(5), new Vector3(0, 0, 10), new Vector3(0, 0, 20));
         s.Start();
+        e.meHittable.stabbedKnives = 2;
         Seconds(1);
         s.playerGunner.targetHittable = e.meHittable;
         Frames(1);
@@ -92,6 +97,12 @@ public class PlayerTests : GameTest
         Assert.Equal(2, TheGame.instance.experience);
         Assert.Equal(1, s.player.score);
         Assert.Equal("Assassin killed\n\n+10 akce\n+2 experience", s.player.notificationText.text);
+        Collectable ammo = GameObject.Find("AmmoBox(Clone)").GetComponent<Collectable>();
+        Assert.InRange(ammo.bulletCount, 1, 2);
+        Assert.Equal(2, ammo.knifeCount);
+        Assert.Equal(0.25f, GameObject.Find("HealthBox(Clone)").GetComponent<Collectable>().healRate);
+        Disposable d = Assert.Single(s.controller.disposables);
+        Assert.Equal(Time.time + 10, d.disposeAfterTimeSec, 3);
         Assert.Empty(EngineDriver.Errors);
     }
 

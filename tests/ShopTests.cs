@@ -126,6 +126,7 @@ public class ShopTests : GameTest
         Assert.Equal("Rifle", Saved().lastUsedGunItemID);
         Assert.Equal("Rifle", loader.currentGunItem.id);
         Assert.False(shop.equipButton.gameObject.activeSelf);
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -144,6 +145,7 @@ public class ShopTests : GameTest
         Assert.Equal(1f, Bar(shop.damageBar), 3);
         Assert.Equal(1f, Bar(shop.noiseBar), 3);
         Assert.Equal("Clip size: 10", shop.clipSizeText.text);
+        Assert.Empty(EngineDriver.Errors);
     }
 
     [Fact]
@@ -200,5 +202,6 @@ public class ShopTests : GameTest
         Assert.False(training.learnButton.gameObject.activeSelf);
         Assert.Equal("Learned", training.skillStatusText.text);
         Assert.Equal("", training.skillRequiresText.text);
+        Assert.Empty(EngineDriver.Errors);
     }
 }

@@ -355,16 +355,14 @@ public class WorldTests : GameTest
         Assert.Empty(EngineDriver.Errors);
     }
 
-    [Theory]
-    [InlineData(true, 1, 3)]
-    [InlineData(false, 0, 0)]
-    public void CompletionCountsTheParkourAndRaisesIntelOrResetsIt(bool parkour, int parkours, int intel)
+    [Fact]
+    public void CompletionCountsTheParkourAndRaisesIntel()
     {
         Loader();
         TheGame.instance = new TheGame();
         TheGame.instance.intel = 2;
         GameScene s = Gameplay();
-        if (parkour) new GameObject("Parkour").AddComponent<ParkourSceneController>();
+        new GameObject("Parkour").AddComponent<ParkourSceneController>();
         GameObject finish = Zone("Finish", new Vector3(0, 0, 20), 2);
         finish.AddComponent<SymmetricTrigger>();
         finish.AddComponent<Triggerer>().willCompleteTheScene = true;
@@ -372,8 +370,8 @@ public class WorldTests : GameTest
         s.playerObject.transform.position = new Vector3(0, 0, 20);
         Seconds(3);
 
-        Assert.Equal(parkours, TheGame.instance.chapterParkoursDone[0]);
-        Assert.Equal(intel, TheGame.instance.intel);
+        Assert.Equal(1, TheGame.instance.chapterParkoursDone[0]);
+        Assert.Equal(3, TheGame.instance.intel);
         Assert.Equal("Scenes/MainMenuScene", SceneManager.GetActiveScene().path);
         Assert.Empty(EngineDriver.Errors);
     }

@@ -3,8 +3,7 @@
 // environment's user) and stays signed in until SignOut. Achievements and leaderboard scores are
 // recorded and succeed only while signed in; a call while signed out answers false and records nothing.
 // Saved games are files (SavedGame.cs), the real-time quick match never finds an opponent (RealTime.cs).
-// Test hooks (not plugin API): Reset(), UnlockedAchievements, ReportedScores, QuickGameRequests,
-// SentRoomMessages, IsRoomOpen.
+// Test hooks (not plugin API): Reset(), UnlockedAchievements, ReportedScores, QuickGameRequests, IsRoomOpen.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -18,11 +17,10 @@ namespace GooglePlayGames
     {
         private static PlayGamesPlatform sInstance;
 
-        // What reached the "server": accepted unlocks, posted scores, quick game requests, sent messages.
+        // What reached the "server": accepted unlocks, posted scores, quick game requests.
         public static readonly List<string> UnlockedAchievements = new List<string>();
         public static readonly List<ReportedScore> ReportedScores = new List<ReportedScore>();
         public static readonly List<QuickGameRequest> QuickGameRequests = new List<QuickGameRequest>();
-        public static readonly List<byte[]> SentRoomMessages = new List<byte[]>();
 
         private readonly PlayGamesLocalUser mLocalUser;
         private readonly FileSavedGameClient mSavedGameClient;
@@ -66,7 +64,6 @@ namespace GooglePlayGames
             UnlockedAchievements.Clear();
             ReportedScores.Clear();
             QuickGameRequests.Clear();
-            SentRoomMessages.Clear();
         }
 
         // Test hook: true from an accepted CreateQuickGame until LeaveRoom.
@@ -90,7 +87,7 @@ namespace GooglePlayGames
             get { return mRealTimeClient; }
         }
 
-        public bool IsAuthenticated()
+        internal bool IsAuthenticated()
         {
             return mSignedIn;
         }
@@ -180,13 +177,11 @@ namespace GooglePlayGames
     {
         public readonly uint minOpponents;
         public readonly uint maxOpponents;
-        public readonly uint variant;
 
-        public QuickGameRequest(uint minOpponents, uint maxOpponents, uint variant)
+        public QuickGameRequest(uint minOpponents, uint maxOpponents)
         {
             this.minOpponents = minOpponents;
             this.maxOpponents = maxOpponents;
-            this.variant = variant;
         }
     }
 }

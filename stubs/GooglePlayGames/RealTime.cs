@@ -3,7 +3,7 @@
 // room open, records the request (PlayGamesPlatform.QuickGameRequests), opens a room and reports setup
 // progress (20 of 100) to the listener at once; otherwise it answers OnRoomConnected(false). LeaveRoom
 // ends the open room and calls the listener's OnLeftRoom (nothing happens with no room). SendMessageToAll
-// records the bytes (PlayGamesPlatform.SentRoomMessages); nobody receives them.
+// reaches nobody, as no opponent ever joins.
 using UnityEngine;
 
 namespace GooglePlayGames.BasicApi.Multiplayer
@@ -24,8 +24,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
         void SendMessageToAll(bool reliable, byte[] data);
 
         void LeaveRoom();
-
-        bool IsRoomConnected();
     }
 
     internal class QuickMatchClient : IRealTimeMultiplayerClient
@@ -58,7 +56,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
                 listener.OnRoomConnected(false);
                 return;
             }
-            PlayGamesPlatform.QuickGameRequests.Add(new QuickGameRequest(minOpponents, maxOpponents, variant));
+            PlayGamesPlatform.QuickGameRequests.Add(new QuickGameRequest(minOpponents, maxOpponents));
             mRoomListener = listener;
             Debug.Log("RealTime: quick game for " + minOpponents + "-" + maxOpponents + " opponents, waiting for opponents");
             listener.OnRoomSetupProgress(SetupProgress);
@@ -66,7 +64,7 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 
         public void SendMessageToAll(bool reliable, byte[] data)
         {
-            PlayGamesPlatform.SentRoomMessages.Add(data);
+            Debug.Log("RealTime: " + data.Length + " bytes sent to a room with no opponents");
         }
 
         public void LeaveRoom()
@@ -79,11 +77,6 @@ namespace GooglePlayGames.BasicApi.Multiplayer
             mRoomListener = null;
             Debug.Log("RealTime: left the room");
             listener.OnLeftRoom();
-        }
-
-        public bool IsRoomConnected()
-        {
-            return false;
         }
     }
 }

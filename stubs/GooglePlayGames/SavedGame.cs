@@ -5,10 +5,8 @@
 // so there is never a conflict to resolve); CommitUpdate writes the bytes (the description and played
 // time of the update are accepted, not kept). ShowSelectSavedGameUI has no screen: its "user" picks the
 // most recently written slot, or, when there is none, asks for a new slot named "save".
-// Slot file names follow the plugin's rule (1 to 100 of a-z A-Z 0-9 - . _ ~), else BadInputError.
 using System;
 using System.IO;
-using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace GooglePlayGames.BasicApi
@@ -29,14 +27,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public enum SavedGameRequestStatus
     {
         Success = 1,
-        AuthenticationError = -3,
-        BadInputError = -4
+        AuthenticationError = -3
     }
 
     public enum SelectUIStatus
     {
         SavedGameSelected = 1,
-        UserClosedUI = 2,
         AuthenticationError = -3
     }
 
@@ -47,35 +43,21 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
     public class SavedGameMetadataUpdate
     {
-        internal readonly string description;
-        internal readonly TimeSpan? playedTime;
-
-        private SavedGameMetadataUpdate(Builder builder)
-        {
-            description = builder.description;
-            playedTime = builder.playedTime;
-        }
-
         public class Builder
         {
-            internal string description;
-            internal TimeSpan? playedTime;
-
             public Builder WithUpdatedDescription(string description)
             {
-                this.description = description;
                 return this;
             }
 
             public Builder WithUpdatedPlayedTime(TimeSpan playedTime)
             {
-                this.playedTime = playedTime;
                 return this;
             }
 
             public SavedGameMetadataUpdate Build()
             {
-                return new SavedGameMetadataUpdate(this);
+                return new SavedGameMetadataUpdate();
             }
         }
     }
@@ -110,7 +92,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     internal class FileSavedGameClient : ISavedGameClient
     {
         private const string NewSlotName = "save";
-        private static readonly Regex ValidFilename = new Regex("^[a-zA-Z0-9\\-._~]{1,100}$");
 
         private readonly PlayGamesPlatform mPlatform;
 
@@ -132,12 +113,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
                 callback(SavedGameRequestStatus.AuthenticationError, null);
                 return;
             }
-            if (filename == null || !ValidFilename.IsMatch(filename))
-            {
-                Debug.Log("SavedGame: invalid file name " + filename);
-                callback(SavedGameRequestStatus.BadInputError, null);
-                return;
-            }
             Directory.CreateDirectory(CloudFolder());
             string path = Path.Combine(CloudFolder(), filename);
             if (!File.Exists(path))
@@ -153,11 +128,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
             if (!mPlatform.IsAuthenticated())
             {
                 callback(SavedGameRequestStatus.AuthenticationError, null);
-                return;
-            }
-            if (metadata == null || metadata.Filename == null || !ValidFilename.IsMatch(metadata.Filename) || updatedBinaryData == null)
-            {
-                callback(SavedGameRequestStatus.BadInputError, null);
                 return;
             }
             Directory.CreateDirectory(CloudFolder());

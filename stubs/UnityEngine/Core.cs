@@ -123,11 +123,6 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-
-        public override string ToString()
-        {
-            return width + " x " + height + " @ " + refreshRate + "Hz";
-        }
     }
 
     public static class Screen
@@ -194,11 +189,6 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions m_Options = new JsonSerializerOptions { IncludeFields = true };
         static readonly JsonSerializerOptions m_Pretty = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
-
-        public static string ToJson(object obj)
-        {
-            return ToJson(obj, false);
-        }
 
         public static string ToJson(object obj, bool prettyPrint)
         {

@@ -110,7 +110,7 @@ namespace UnityEngine
 
         internal static void CancelInvokes(MonoBehaviour target, string method)
         {
-            m_Invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
+            m_Invokes.RemoveAll(i => i.target == (object)target && i.method == method);
         }
 
         static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)

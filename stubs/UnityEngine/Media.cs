@@ -99,14 +99,8 @@ namespace UnityEngine
     {
     }
 
-    public class Renderer : Component
+    public class SpriteRenderer : Component
     {
-        public bool enabled { get; set; } = true;
-    }
-
-    public class SpriteRenderer : Renderer
-    {
-        public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
     }
 

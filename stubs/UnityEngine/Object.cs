@@ -205,11 +205,6 @@ namespace UnityEngine
             EngineDriver.AddInvoke(this, methodName, time, repeatRate);
         }
 
-        public void CancelInvoke()
-        {
-            EngineDriver.CancelInvokes(this, null);
-        }
-
         public void CancelInvoke(string methodName)
         {
             EngineDriver.CancelInvokes(this, methodName);

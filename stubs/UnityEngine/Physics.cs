@@ -73,21 +73,10 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public int direction { get; set; } = 1;
-
-        Vector3 Axis
-        {
-            get { return direction == 0 ? Vector3.right : (direction == 2 ? Vector3.forward : Vector3.up); }
-        }
 
         float HalfSegment
         {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                float along = Math.Abs(direction == 0 ? s.x : (direction == 2 ? s.z : s.y));
-                return Math.Max(0f, height * along / 2f - Radius);
-            }
+            get { return Math.Max(0f, height * Math.Abs(transform.lossyScale.y) / 2f - Radius); }
         }
 
         internal override Vector3 CoreCenter { get { return transform.TransformPoint(center); } }
@@ -97,9 +86,7 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                if (direction == 0) s.x = 0;
-                else if (direction == 2) s.z = 0;
-                else s.y = 0;
+                s.y = 0;
                 return radius * MaxAbs(s);
             }
         }
@@ -108,7 +95,7 @@ namespace UnityEngine
 
         internal override Vector3 CoreClosest(Vector3 p)
         {
-            Vector3 c = CoreCenter, axis = transform.rotation * Axis;
+            Vector3 c = CoreCenter, axis = transform.rotation * Vector3.up;
             float h = HalfSegment;
             return c + axis * Mathf.Clamp(Vector3.Dot(p - c, axis), -h, h);
         }
@@ -195,11 +182,6 @@ namespace UnityEngine
         {
             get { return collider == null ? null : collider.attachedRigidbody; }
         }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public static class Physics
@@ -272,11 +254,6 @@ namespace UnityEngine
             }
             t = hi;
             return t <= maxDistance;
-        }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius)
-        {
-            return OverlapSphere(position, radius, AllLayers);
         }
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)

@@ -7,17 +7,12 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single, Additive
+        Single
     }
 
     public struct Scene
     {
         public string path { get; internal set; }
-
-        public string name
-        {
-            get { return path == null ? null : path.Substring(path.LastIndexOf('/') + 1); }
-        }
     }
 
     public static class SceneManager

@@ -137,11 +137,6 @@ namespace UnityEngine
             Vector3 d = worldPosition - position;
             if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d);
         }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
     }
 
     public class RectTransform : Transform

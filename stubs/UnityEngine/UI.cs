@@ -42,14 +42,12 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        Image m_Image;
-
         public bool interactable { get; set; } = true;
 
+        // Unity's target graphic: the Image beside the button.
         public Image image
         {
-            get { return m_Image ? m_Image : GetComponent<Image>(); }
-            set { m_Image = value; }
+            get { return GetComponent<Image>(); }
         }
 
         public bool IsInteractable()
