@@ -1047,8 +1047,8 @@ public class Mover : MonoBehaviour {
 		
 
 			
-		if(meTPS)
-		if(meTPS.ridingHorse) // For Exit from horse
+		if(meTPS
+		&& meTPS.ridingHorse) // For Exit from horse
 		{
 			// A dismount happens now only when not climbing and the horse is slower than 5.
 			// Otherwise it is deferred to FixedUpdate.

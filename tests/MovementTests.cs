@@ -148,6 +148,26 @@ public class MovementTests : GameTest
     }
 
     [Fact]
+    public void OnlineCharacterJumpButtonStandsUpThenJumps()
+    {
+        GameObject go = Inactive("OnlinePlayer");
+        Animator anim = go.AddComponent<Animator>();
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<Hittable>();
+        Mover mover = go.AddComponent<Mover>();
+        MultiplayerCharacter mpc = go.AddComponent<MultiplayerCharacter>();
+        mpc.isOnCrouchMode = true;
+        go.SetActive(true);
+        Frames(1);
+        mover.JumpButtonClicked();
+        Assert.False(mpc.isOnCrouchMode);
+        Assert.False(anim.GetBool("Jump"));
+        mover.JumpButtonClicked();
+        Assert.True(anim.GetBool("Jump"));
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
     public void SymmetricTriggerAppliesEffectsOnEnterAndReversesThemOnExit()
     {
         GameScene s = Gameplay();
