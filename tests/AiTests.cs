@@ -124,6 +124,7 @@ public class AiTests : GameTest
         Assert.InRange((watcher.myAgent.destination - body.transform.position).magnitude, 0f, 6f);
         Seconds(4);
         Assert.InRange((watcher.transform.position - body.transform.position).magnitude, 0f, 8f);
+        Assert.Equal(0f, listener.transform.position.y);
         Assert.Empty(EngineDriver.Errors);
     }
 

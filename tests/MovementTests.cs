@@ -214,6 +214,10 @@ public class MovementTests : GameTest
         pauser.appearTime = 1;
         pauser.willPauseTheScreen = true;
         tutorial.AddComponent<Triggerer>().objectToActivate = door;
+        GameObject zone = Box("Zone", "Default", new Vector3(0, 1, 10), new Vector3(4, 2, 4));
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.AddComponent<SymmetricTrigger>();
+        zone.AddComponent<Triggerer>().willDisableRunning = true;
         s.Start();
 
         Seconds(1.1f);
@@ -222,12 +226,19 @@ public class MovementTests : GameTest
         Assert.True(door.activeSelf);
         Assert.False(tutorial);
         float pausedAt = Time.time;
+        s.playerMover.destinationPoint = new Vector3(0, 0, 50);
+        s.playerMover.movemode = Mover.MOVEMODE_RUN;
+        s.playerObject.transform.position = new Vector3(0, 0, 10);
         Frames(5);
         Assert.Equal(pausedAt, Time.time);
+        Assert.Equal(new Vector3(0, 0, 10), s.playerObject.transform.position);
+        Assert.False(s.player.runDisabled);
 
         s.player.PauserButtonClicked();
         Assert.Equal(1f, Time.timeScale);
         Assert.False(s.player.pauserPanel.activeSelf);
+        Frames(1);
+        Assert.True(s.player.runDisabled);
         Assert.Empty(EngineDriver.Errors);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: NavMeshAgent without a navigation mesh. An agent with a destination moves
-// straight toward it at its speed each frame (EngineDriver.Step) and faces where it goes.
+// straight toward it over the ground (its height kept) at its speed each frame (EngineDriver.Step) and faces where it goes.
 namespace UnityEngine.AI
 {
     public class NavMeshAgent : Behaviour
@@ -27,6 +27,7 @@ namespace UnityEngine.AI
         internal void Move(float deltaTime)
         {
             Vector3 toTarget = destination - transform.position;
+            toTarget.y = 0;
             if (!hasPath || toTarget.magnitude < 1e-3f || deltaTime <= 0f)
             {
                 velocity = Vector3.zero;
@@ -35,8 +36,7 @@ namespace UnityEngine.AI
             float step = Mathf.Min(speed * deltaTime, toTarget.magnitude);
             velocity = toTarget.normalized * speed;
             transform.position += toTarget.normalized * step;
-            Vector3 flat = new Vector3(toTarget.x, 0, toTarget.z);
-            if (flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
+            transform.rotation = Quaternion.LookRotation(toTarget);
         }
     }
 }

@@ -209,7 +209,7 @@ namespace UnityEngine
             }
         }
 
-        // One frame: Starts due, FixedUpdate, trigger enter/exit, Update, agents, due Invokes, coroutines,
+        // One frame: Starts due, FixedUpdate and trigger enter/exit (not while time stands still), Update, agents, due Invokes, coroutines,
         // LateUpdate, end-of-frame destroys, then a pending scene load.
         public static void Step(float dt)
         {
@@ -226,8 +226,11 @@ namespace UnityEngine
                 if (result is IEnumerator) StartCoroutine(mb, (IEnumerator)result);
             }
 
-            SendToAll("FixedUpdate");
-            UpdateTriggers();
+            if (Time.deltaTime > 0f)
+            {
+                SendToAll("FixedUpdate");
+                UpdateTriggers();
+            }
             SendToAll("Update");
 
             foreach (GameObject go in LiveObjects())
