@@ -63,12 +63,12 @@ static class Program
             new Chapter { nameKey = "ch1_name", descriptionKey = "ch1_desc", sceneFileName = "Scenes/CiftlikScene", parkoursInThisChapter = 2,
                 gangRewardAkceStart = 40, gangRewardAkceIncrease = 10, gangRewardExperStart = 2, gangRewardExperIncrease = 1,
                 parkourRewardAkceStart = 30, parkourRewardAkceIncrease = 10, parkourRewardExperStart = 1, parkourRewardExperIncrease = 1,
-                missions = new Mission[] { Mission("ch1_m1", "Scenes/RamiTekkeScene", 0, 0, 100, 5), Mission("ch1_m2", "Scenes/RamiGangScene", 1, 0, 150, 8) } },
+                missions = new Mission[] { Mission("ch1_m1", "Scenes/RamiTekkeScene", 0, 0, 100, 5), Mission("ch1_m2", "Scenes/WatchtowerScene", 1, 0, 150, 8) } },
             new Chapter { nameKey = "ch2_name", descriptionKey = "ch2_desc", sceneFileName = "Scenes/SamatyaScene", parkoursInThisChapter = 2,
                 gangRewardAkceStart = 60, gangRewardAkceIncrease = 15, gangRewardExperStart = 3, gangRewardExperIncrease = 1,
                 parkourRewardAkceStart = 45, parkourRewardAkceIncrease = 15, parkourRewardExperStart = 2, parkourRewardExperIncrease = 1,
-                missions = new Mission[] { Mission("ch2_m1", "Scenes/SamatyaGangScene", 1, 0, 200, 10), Mission("ch2_m2", "Scenes/BuildingScene", 1, 1, 250, 12) } },
-            new Chapter { nameKey = "ch3_name", descriptionKey = "ch3_desc", sceneFileName = "Scenes/TownScene", parkoursInThisChapter = 1 }
+                missions = new Mission[] { Mission("ch2_m1", "Scenes/MarketScene", 0, 0, 200, 10), Mission("ch2_m2", "Scenes/BuildingScene", 1, 1, 250, 12) } },
+            new Chapter { nameKey = "ch3_name", descriptionKey = "ch3_desc", sceneFileName = "Scenes/FortressScene", parkoursInThisChapter = 1 }
         };
         loader.gunItems = new GunItem[]
         {
@@ -150,6 +150,7 @@ static class Program
         menu.enterChapterButton = Widget<Button>("EnterChapterButton", chapters);
         menu.enterMissionButton = Widget<Button>("EnterMissionButton", chapters);
         menu.musicVolumeSlider = NewSlider("MusicVolumeSlider", settings, 0, 10);
+        menu.musicVolumeSlider.value = 10;
         menu.minEnemiesSlider = NewSlider("MinEnemiesSlider", menu.quickMatchPanel.transform, 1, 7);
         menu.maxEnemiesSlider = NewSlider("MaxEnemiesSlider", menu.quickMatchPanel.transform, 1, 7);
         menu.minEnemiesValText = Widget<Text>("MinEnemiesValText", menu.quickMatchPanel.transform);

@@ -114,8 +114,8 @@ public abstract class GameTest : IDisposable
         SceneLoader loader = go.AddComponent<SceneLoader>();
         loader.chapters = new Chapter[]
         {
-            Chapter("Scenes/CiftlikScene", Mission("Scenes/RamiTekkeScene", 0, 0, 100, 5), Mission("Scenes/RamiGangScene", 1, 0, 150, 8)),
-            Chapter("Scenes/SamatyaScene", Mission("Scenes/SamatyaGangScene", 0, 0, 200, 10), Mission("Scenes/BuildingScene", 1, 1, 250, 12))
+            Chapter("Scenes/CiftlikScene", Mission("Scenes/RamiTekkeScene", 0, 0, 100, 5), Mission("Scenes/WatchtowerScene", 1, 0, 150, 8)),
+            Chapter("Scenes/SamatyaScene", Mission("Scenes/MarketScene", 0, 0, 200, 10), Mission("Scenes/BuildingScene", 1, 1, 250, 12))
         };
         loader.chapters[1].nameKey = "ch2_name";
         loader.gunItems = new GunItem[]

@@ -151,7 +151,7 @@ public class MenuTests : GameTest
         loader.chapters[1].descriptionKey = "ch2_desc";
         loader.chapters[1].missions[1].nameKey = "ch2_m2_name";
         loader.chapters[1].missions[1].descriptionKey = "ch2_m2_desc";
-        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/RamiGangScene", "Scenes/SamatyaGangScene");
+        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/WatchtowerScene", "Scenes/MarketScene");
         TheGame.instance.chapterGangsCleared[1] = 1;
         TheGame.instance.chapterParkoursDone[1] = 1;
         menu = Menu();
@@ -193,7 +193,7 @@ public class MenuTests : GameTest
     {
         SceneLoader loader = Loader();
         loader.chapters[1].missions = new Mission[0];
-        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/RamiGangScene", "Scenes/SamatyaScene");
+        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/WatchtowerScene", "Scenes/SamatyaScene");
         menu = Menu();
         Assert.Equal(1, menu.currentChapter);
         Assert.True(menu.enterChapterButton.interactable);
@@ -206,13 +206,13 @@ public class MenuTests : GameTest
     public void EnterMission_LoadsItsSceneAndHandsOnItsRewards()
     {
         SceneLoader loader = Loader();
-        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/RamiGangScene", "Scenes/SamatyaGangScene");
+        TheGame.instance = Game("Scenes/RamiTekkeScene", "Scenes/WatchtowerScene", "Scenes/MarketScene");
         menu = Menu();
         menu.EnterMissionButtonClicked();
         Assert.True(menu.loadingWheel.activeSelf);
         Frames(1);
-        Assert.Equal("Scenes/SamatyaGangScene", SceneManager.GetActiveScene().path);
-        Assert.Equal("Scenes/SamatyaGangScene", Entered());
+        Assert.Equal("Scenes/MarketScene", SceneManager.GetActiveScene().path);
+        Assert.Equal("Scenes/MarketScene", Entered());
         Assert.Equal(1, loader.lastEnteredChapter);
         Assert.Equal(200, loader.nextMissionBaseRewardAkce);
         Assert.Equal(10, loader.nextMissionBaseRewardExper);

@@ -363,8 +363,8 @@ public class PlayerTests : GameTest
         MissionStarter done = Marker("Scenes/RamiTekkeScene", "Scenes/TutorialScene", away);
         MissionStarter gang = Marker("Scenes/RamiTekkeScene", "Scenes/TutorialScene", away);
         gang.isGangFight = true;
-        MissionStarter locked = Marker("Scenes/RamiGangScene", "Scenes/BuildingScene", away);
-        MissionStarter open = Marker("Scenes/RamiGangScene", "Scenes/TutorialScene", new Vector3(0, 0, 30));
+        MissionStarter locked = Marker("Scenes/WatchtowerScene", "Scenes/BuildingScene", away);
+        MissionStarter open = Marker("Scenes/WatchtowerScene", "Scenes/TutorialScene", new Vector3(0, 0, 30));
         SaveWithCompleted("Scenes/TutorialScene", "Scenes/RamiTekkeScene");
         s.Start();
         Frames(1);
