@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// The player: registers itself with TPSGameController, drives its Gunner, aims automatically when
 /// TheGame.autoAim is on, throws knives in knife mode, and owns the HUD (notifications, counters and
-/// the buttons' handlers).
+/// the buttons' handlers). Touches move the player and pick targets; the camera follows it.
 /// </summary>
 public class ThirPersonCharacter : MonoBehaviour
 {
@@ -71,6 +71,7 @@ public class ThirPersonCharacter : MonoBehaviour
     public Text intelText;
     public Text scoreText;
     public Text notificationText;
+    public Text frameRateText;
     public Image notificationImage;
     public Text notificationText2;
     public GameObject pauserPanel;
@@ -81,6 +82,7 @@ public class ThirPersonCharacter : MonoBehaviour
     public int timeToUnlockSlowButton;
 
     public float notificationDuration = 5.0f;
+    public float singleTapMaxDuration = 0.3f;
     public float hurtFadeSpeed = 1.0f;
     public float noSightShowTime = 1.0f;
     public float enemyCloseDistance = 5.0f;
@@ -105,6 +107,14 @@ public class ThirPersonCharacter : MonoBehaviour
     private bool isPaused;
     private float timeScaleBeforePause = 1.0f;
     private bool isRunEnded;
+    private int movingFingerId = -1;
+    private int heldMoveMode = Mover.MOVEMODE_RUN;
+    private Dictionary<int, float> touchBeganTimes = new Dictionary<int, float>();
+    private Vector3 cameraOffset;
+    private Quaternion cameraRotation;
+    private float cameraHeading;
+    private int framesCounted;
+    private float frameCountStartTime;
 
     void Awake()
     {
@@ -157,6 +167,12 @@ public class ThirPersonCharacter : MonoBehaviour
             }
             SceneLoader.instance.willStartAtRecordedPosition = false;
         }
+        if (mainCamera)
+        {
+            cameraOffset = mainCamera.transform.position - transform.position;
+            cameraRotation = mainCamera.transform.rotation;
+            cameraHeading = transform.eulerAngles.y;
+        }
     }
 
     public void RideTheRecordedHorse()
@@ -172,20 +188,17 @@ public class ThirPersonCharacter : MonoBehaviour
     {
         bool isAlive = meHittable && !meHittable.isDead && !isRunEnded;
 
+        if (isAlive && mainCamera && meMover)
+        {
+            HandleTouches();
+        }
+
         if (isAlive && meGunner && TheGame.instance != null && TheGame.instance.autoAim && Time.time > nextAutoFireTime)
         {
             Hittable target = FindClosestSeenEnemy(meGunner.gunRange);
             if (target)
             {
-                if (isOnKnifeMode)
-                {
-                    ThrowKnifeAt(target);
-                }
-                else
-                {
-                    meGunner.targetHittable = target;
-                    SetTheTurnSide();
-                }
+                AimAt(target);
             }
         }
 
@@ -196,6 +209,7 @@ public class ThirPersonCharacter : MonoBehaviour
 
         FadeTheHurtImage();
         HideTheWarnings();
+        ShowTheFrameRate();
 
         if (anim && isAlive)
         {
@@ -216,6 +230,130 @@ public class ThirPersonCharacter : MonoBehaviour
             {
                 ridingHorse.targetedSpeed = ridingHorse.maxSpeed;
             }
+        }
+    }
+
+    void LateUpdate()
+    {
+        if (!mainCamera)
+        {
+            return;
+        }
+        Quaternion turn = Quaternion.identity;
+        if (TheGame.instance != null && TheGame.instance.cameraAutoRotate)
+        {
+            turn = Quaternion.Euler(0, transform.eulerAngles.y - cameraHeading, 0);
+        }
+        mainCamera.transform.position = transform.position + turn * cameraOffset;
+        mainCamera.transform.rotation = turn * cameraRotation;
+    }
+
+    /// <summary>
+    /// A finger that began on the floor moves the player while it is held. A short tap on an enemy's
+    /// finger target aims at it; with runWalkToggle on, a short tap on the floor switches between
+    /// running and walking. A tap that a HUD button took (willCancelASingleTap) is dropped.
+    /// </summary>
+    void HandleTouches()
+    {
+        for (int i = 0; i < Input.touchCount; i++)
+        {
+            Touch touch = Input.GetTouch(i);
+            Ray ray = mainCamera.ScreenPointToRay(touch.position);
+            RaycastHit floorHit;
+            bool onFloor = Physics.Raycast(ray.origin, ray.direction, out floorHit, mainCamera.farClipPlane, LayerMask.GetMask("FloorLayer"));
+            Hittable target = FingerTargetUnder(ray);
+            if (touch.phase == TouchPhase.Began)
+            {
+                touchBeganTimes[touch.fingerId] = Time.unscaledTime;
+                if (movingFingerId < 0 && onFloor && !target)
+                {
+                    movingFingerId = touch.fingerId;
+                }
+            }
+            bool lifted = touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled;
+            if (touch.fingerId == movingFingerId)
+            {
+                if (lifted)
+                {
+                    movingFingerId = -1;
+                    meMover.movemode = Mover.MOVEMODE_NONE;
+                }
+                else if (onFloor)
+                {
+                    meMover.destinationPoint = floorHit.point;
+                    meMover.movemode = heldMoveMode;
+                }
+            }
+            if (touch.phase != TouchPhase.Ended || !touchBeganTimes.ContainsKey(touch.fingerId) || Time.unscaledTime - touchBeganTimes[touch.fingerId] > singleTapMaxDuration)
+            {
+                continue;
+            }
+            if (willCancelASingleTap)
+            {
+                willCancelASingleTap = false;
+            }
+            else if (target && meGunner)
+            {
+                AimAt(target);
+            }
+            else if (onFloor && TheGame.instance != null && TheGame.instance.runWalkToggle)
+            {
+                heldMoveMode = heldMoveMode == Mover.MOVEMODE_RUN ? Mover.MOVEMODE_WALK : Mover.MOVEMODE_RUN;
+            }
+        }
+    }
+
+    Hittable FingerTargetUnder(Ray ray)
+    {
+        if (!TPSGameController.instance)
+        {
+            return null;
+        }
+        Hittable target = null;
+        float closestDistance = mainCamera.farClipPlane;
+        foreach (Enemy e in TPSGameController.instance.enemies)
+        {
+            if (!e || e.died || !e.fingerTargetObject)
+            {
+                continue;
+            }
+            Collider c = e.fingerTargetObject.GetComponentInChildren<Collider>();
+            RaycastHit hit;
+            if (c && c.Raycast(ray, out hit, closestDistance))
+            {
+                closestDistance = hit.distance;
+                target = e.meHittable;
+            }
+        }
+        return target;
+    }
+
+    void AimAt(Hittable target)
+    {
+        if (isOnKnifeMode)
+        {
+            ThrowKnifeAt(target);
+        }
+        else
+        {
+            meGunner.targetHittable = target;
+            SetTheTurnSide();
+        }
+    }
+
+    void ShowTheFrameRate()
+    {
+        if (!frameRateText)
+        {
+            return;
+        }
+        frameRateText.gameObject.SetActive(TheGame.instance != null && TheGame.instance.showFrameRate);
+        framesCounted++;
+        if (Time.unscaledTime - frameCountStartTime >= 1.0f)
+        {
+            frameRateText.text = "" + Mathf.RoundToInt(framesCounted / (Time.unscaledTime - frameCountStartTime));
+            framesCounted = 0;
+            frameCountStartTime = Time.unscaledTime;
         }
     }
 

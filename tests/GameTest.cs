@@ -202,6 +202,7 @@ public abstract class GameTest : IDisposable
         GameObject cam = new GameObject("MainCamera");
         cam.tag = "MainCamera";
         cam.transform.position = new Vector3(0, 8, -12);
+        cam.transform.rotation = Quaternion.Euler(30, 0, 0);
         s.camera = cam.AddComponent<Camera>();
 
         s.controllerObject = Inactive("GameController");

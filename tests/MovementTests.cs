@@ -2,9 +2,21 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The player's movement, falls, horse riding and the player effects of triggers.
+// The player's touches, movement, camera, falls, horse riding and the player effects of triggers.
 public class MovementTests : GameTest
 {
+    // Screen points in pixels: the camera looks down on the player, and Ahead is over the floor about 20 m in
+    // front of it.
+    static readonly Vector2 Ahead = new Vector2(960, 810);
+
+    static void Tap(Vector2 at)
+    {
+        EngineDriver.Finger(1, at, true);
+        Frames(2);
+        EngineDriver.Finger(1, at, false);
+        Frames(1);
+    }
+
     // A horse on WallsLayer standing at position, 1.5 high, with its saddle (manPoint) on top.
     internal static RideableHorse Horse(Vector3 position)
     {
@@ -35,8 +47,7 @@ public class MovementTests : GameTest
         Enemy e = SpawnEnemy(EnemyPrefab(), new Vector3(-6, 0, 0), new Vector3(-20, 0, 0));
         s.Start();
         Mover m = s.playerMover;
-        m.destinationPoint = new Vector3(0, 0, 50);
-        m.movemode = Mover.MOVEMODE_RUN;
+        EngineDriver.Finger(0, Ahead, true);
         Frames(60);
 
         Assert.Equal(m.speed, m.motionSpeed);
@@ -51,6 +62,82 @@ public class MovementTests : GameTest
         m.TryJumping();
         Assert.Equal(Mathf.Sqrt(2 * 9.81f), s.playerObject.GetComponent<Rigidbody>().velocity.y, 3);
         Assert.True(m.isJumping);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void FingerHeldOnTheFloorLeadsThePlayerLiftingStopsAndATapSwitchesRunAndWalkByTheSetting(bool runWalkToggle)
+    {
+        TheGame.instance = new TheGame { runWalkToggle = runWalkToggle };
+        GameScene s = Gameplay();
+        s.Start();
+        Mover m = s.playerMover;
+        EngineDriver.Finger(0, Ahead, true);
+        Frames(30);
+        Assert.Equal(Mover.MOVEMODE_RUN, m.movemode);
+        Assert.InRange(m.destinationPoint.z - s.playerObject.transform.position.z, 15f, 25f);
+
+        Tap(Ahead);
+        Frames(1);
+        Assert.Equal(runWalkToggle ? Mover.MOVEMODE_WALK : Mover.MOVEMODE_RUN, m.movemode);
+        EngineDriver.Finger(0, Ahead, false);
+        Frames(30);
+        Assert.Equal(Mover.MOVEMODE_NONE, m.movemode);
+        Vector3 stopped = s.playerObject.transform.position;
+        Frames(10);
+        Assert.Equal(stopped, s.playerObject.transform.position);
+        EngineDriver.Finger(0, Ahead, true);
+        Frames(1);
+        Assert.Equal(runWalkToggle ? Mover.MOVEMODE_WALK : Mover.MOVEMODE_RUN, m.movemode);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void TapOnAnEnemysFingerTargetAimsAtItUnlessTheJumpButtonTookTheTap()
+    {
+        GameScene s = Gameplay();
+        GameObject prefab = EnemyPrefab();
+        GameObject target = Child("FingerTarget", prefab.transform, new Vector3(0, 1, 0));
+        target.tag = "DynamicFingerTarget";
+        target.AddComponent<SphereCollider>().radius = 1;
+        target.AddComponent<DynamicFingerTarget>();
+        prefab.GetComponent<Enemy>().fingerTargetObject = target;
+        Enemy e = SpawnEnemy(prefab, new Vector3(4, 0, 20), new Vector3(4, 0, 40));
+        s.Start();
+        Vector3 v = s.camera.WorldToViewportPoint(e.fingerTargetObject.transform.position);
+        Vector2 onTarget = new Vector2(v.x * Screen.width, v.y * Screen.height);
+
+        s.playerMover.JumpButtonClicked();
+        Tap(onTarget);
+        Assert.Null(s.playerGunner.targetHittable);
+        Assert.False(s.player.willCancelASingleTap);
+        Tap(onTarget);
+        Assert.Same(e.meHittable, s.playerGunner.targetHittable);
+        Assert.Equal(Vector3.zero, s.playerMover.destinationPoint);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void CameraKeepsItsOffsetTurningBehindWithAutoRotate_FrameRateShownByTheSetting(bool on)
+    {
+        TheGame.instance = new TheGame { cameraAutoRotate = on, showFrameRate = on };
+        GameScene s = Gameplay();
+        s.player.frameRateText = Widget<Text>("FrameRate", s.playerObject.transform);
+        s.Start();
+        s.playerMover.enabled = false;
+        s.playerObject.transform.position = new Vector3(5, 0, 5);
+        s.playerObject.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Seconds(1);
+
+        Vector3 offset = s.camera.transform.position - s.playerObject.transform.position;
+        Assert.True((offset - (on ? new Vector3(-12, 8, 0) : new Vector3(0, 8, -12))).magnitude < 1e-3f);
+        Assert.InRange(Vector3.Angle(on ? Vector3.right : Vector3.forward, s.camera.transform.forward), 29.9f, 30.1f);
+        Assert.Equal(on, s.player.frameRateText.gameObject.activeSelf);
+        Assert.Equal("50", s.player.frameRateText.text);
         Assert.Empty(EngineDriver.Errors);
     }
 

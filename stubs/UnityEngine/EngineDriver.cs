@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the frame loop. Not Unity API: the start program and the tests step frames
-// with Step and clear everything between runs with Reset. Messages are found by name, private ones too.
+// with Step, touch the screen with Finger and clear everything between runs with Reset. Messages are found by
+// name, private ones too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -209,8 +210,8 @@ namespace UnityEngine
             }
         }
 
-        // One frame: Starts due, FixedUpdate and trigger enter/exit (not while time stands still), Update, agents, due Invokes, coroutines,
-        // LateUpdate, end-of-frame destroys, then a pending scene load.
+        // One frame: Starts due, FixedUpdate and trigger enter/exit (not while time stands still), Update, agents,
+        // due Invokes, coroutines, LateUpdate, touches' phases, end-of-frame destroys, then a pending scene load.
         public static void Step(float dt)
         {
             Time.unscaledTime += dt;
@@ -260,6 +261,13 @@ namespace UnityEngine
             m_Coroutines.RemoveAll(co => co.done);
 
             SendToAll("LateUpdate");
+            Input.m_Touches.RemoveAll(t => t.phase == TouchPhase.Ended);
+            for (int i = 0; i < Input.m_Touches.Count; i++)
+            {
+                Touch held = Input.m_Touches[i];
+                held.phase = TouchPhase.Stationary;
+                Input.m_Touches[i] = held;
+            }
 
             foreach (TimedDestroy td in m_TimedDestroys.ToArray())
             {
@@ -289,6 +297,22 @@ namespace UnityEngine
                 m_TimedDestroys.RemoveAll(td => td.target.m_Destroyed);
                 SceneManager.Loaded(scene);
             }
+        }
+
+        // Puts a finger down at a screen point in pixels, moves it there while it is held, or lifts it.
+        public static void Finger(int fingerId, Vector2 position, bool held)
+        {
+            int i = Input.m_Touches.FindIndex(t => t.fingerId == fingerId);
+            if (i < 0)
+            {
+                if (held) Input.m_Touches.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
+                return;
+            }
+            Touch touch = Input.m_Touches[i];
+            touch.position = position;
+            if (!held) touch.phase = TouchPhase.Ended;
+            else if (touch.phase != TouchPhase.Began) touch.phase = TouchPhase.Moved;
+            Input.m_Touches[i] = touch;
         }
 
         // Trigger messages go to both objects when a trigger collider starts or stops overlapping another
@@ -477,6 +501,7 @@ namespace UnityEngine
             m_Destroys.Clear();
             m_TimedDestroys.Clear();
             m_Touching.Clear();
+            Input.m_Touches.Clear();
             m_PendingScene = null;
             SceneManager.ClearHandlers();
             Time.time = Time.deltaTime = Time.unscaledTime = 0f;

@@ -1,9 +1,22 @@
-// Stand-in for the Unity engine: Vector3, Quaternion, Mathf, Random and Color, with Unity's conventions
-// (left-handed, degrees, Euler order Z then X then Y, Random.Range(int, int) excludes the maximum).
+// Stand-in for the Unity engine: Vector2, Vector3, Quaternion, Mathf, Random and Color, with Unity's
+// conventions (left-handed, degrees, Euler order Z then X then Y, Random.Range(int, int) excludes the maximum).
 using System;
 
 namespace UnityEngine
 {
+    public struct Vector2
+    {
+        public float x, y;
+
+        public Vector2(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
+    }
+
     public struct Vector3
     {
         public float x, y, z;
@@ -283,6 +296,7 @@ namespace UnityEngine
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Floor(float f) { return (float)Math.Floor(f); }
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }

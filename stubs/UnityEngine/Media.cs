@@ -130,5 +130,14 @@ namespace UnityEngine
             float aspect = (float)Screen.width / Screen.height;
             return new Vector3(0.5f + local.x / (depth * half * aspect) / 2f, 0.5f + local.y / (depth * half) / 2f, local.z);
         }
+
+        // The inverse of WorldToViewportPoint: the ray from the camera through a screen point in pixels.
+        public Ray ScreenPointToRay(Vector3 position)
+        {
+            float half = (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+            float aspect = (float)Screen.width / Screen.height;
+            Vector3 local = new Vector3((position.x / Screen.width - 0.5f) * 2f * half * aspect, (position.y / Screen.height - 0.5f) * 2f * half, 1f);
+            return new Ray(transform.position, transform.rotation * local);
+        }
     }
 }

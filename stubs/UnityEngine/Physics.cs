@@ -47,6 +47,17 @@ namespace UnityEngine
             return (pa - pb).magnitude <= a.Radius + b.Radius + 1e-4f;
         }
 
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        {
+            hitInfo = new RaycastHit();
+            Vector3 dir = ray.direction.normalized;
+            float t;
+            if (!IsLive || dir == Vector3.zero || !Physics.RayHits(this, ray.origin, dir, maxDistance, out t)) return false;
+            Vector3 p = ray.origin + dir * t;
+            hitInfo = new RaycastHit { point = p, distance = t, collider = this, normal = Normal(p) };
+            return true;
+        }
+
         internal virtual Vector3 Normal(Vector3 point)
         {
             return (point - CoreClosest(point)).normalized;
@@ -171,6 +182,18 @@ namespace UnityEngine
         }
     }
 
+    public struct Ray
+    {
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction;
+        }
+    }
+
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
@@ -211,16 +234,13 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit();
-            Vector3 dir = direction.normalized;
-            if (dir == Vector3.zero) return false;
             bool found = false;
             foreach (Collider c in LiveColliders(layerMask))
             {
-                float t;
-                if (!RayHits(c, origin, dir, maxDistance, out t)) continue;
-                if (found && t >= hitInfo.distance) continue;
-                Vector3 p = origin + dir * t;
-                hitInfo = new RaycastHit { point = p, distance = t, collider = c, normal = c.Normal(p) };
+                RaycastHit hit;
+                if (!c.Raycast(new Ray(origin, direction), out hit, maxDistance)) continue;
+                if (found && hit.distance >= hitInfo.distance) continue;
+                hitInfo = hit;
                 found = true;
             }
             return found;
@@ -228,7 +248,7 @@ namespace UnityEngine
 
         // The distance to a convex shape along a ray is convex: a ternary search finds its lowest point,
         // then a bisection finds where the ray first reaches the surface.
-        static bool RayHits(Collider c, Vector3 origin, Vector3 dir, float maxDistance, out float t)
+        internal static bool RayHits(Collider c, Vector3 origin, Vector3 dir, float maxDistance, out float t)
         {
             t = 0;
             if (c.Distance(origin) <= 0f) return false;
