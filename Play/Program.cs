@@ -67,7 +67,7 @@ static class Program
             new Chapter { nameKey = "ch2_name", descriptionKey = "ch2_desc", sceneFileName = "Scenes/SamatyaScene", parkoursInThisChapter = 2,
                 gangRewardAkceStart = 60, gangRewardAkceIncrease = 15, gangRewardExperStart = 3, gangRewardExperIncrease = 1,
                 parkourRewardAkceStart = 45, parkourRewardAkceIncrease = 15, parkourRewardExperStart = 2, parkourRewardExperIncrease = 1,
-                missions = new Mission[] { Mission("ch2_m1", "Scenes/MarketScene", 0, 0, 200, 10), Mission("ch2_m2", "Scenes/BuildingScene", 1, 1, 250, 12) } },
+                missions = new Mission[] { Mission("ch2_m1", "Scenes/MarketScene", 1, 0, 200, 10), Mission("ch2_m2", "Scenes/BuildingScene", 1, 1, 250, 12) } },
             new Chapter { nameKey = "ch3_name", descriptionKey = "ch3_desc", sceneFileName = "Scenes/FortressScene", parkoursInThisChapter = 1 }
         };
         loader.gunItems = new GunItem[]
