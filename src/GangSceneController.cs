@@ -31,9 +31,9 @@ public class GangSceneController : MonoBehaviour
                 maxIndex = gs[i].gangIndex; // assuming last one is the largest
             }
         }
-        // Exact equality only marks the last gang of the first round; in later rounds the index
-        // grows past maxIndex and never matches again.
-        if (currentGangIndex == maxIndex)
+        // The index is taken modulo totalGangs, as GangControl does, so the last gang of every
+        // round is marked.
+        if (totalGangs > 0 && currentGangIndex % totalGangs == maxIndex)
         {
             willCompleteTheGangScene = true;
         }

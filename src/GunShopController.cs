@@ -276,8 +276,7 @@ public class GunShopController : MonoBehaviour {
             if (TheGame.instance.IsGunPurchased(gunModels[currentLookedGunIndex].name)) {
                 isCurrentGunPurchased = true;
             }
-            // lastUsedGunItemID is used here without a null check, unlike in Start.
-            if (TheGame.instance.lastUsedGunItemID.Equals(gunModels[currentLookedGunIndex].name)) {
+            if (gunModels[currentLookedGunIndex].name.Equals(TheGame.instance.lastUsedGunItemID)) {
                 isCurrentGunInUse = true;
             }
         }

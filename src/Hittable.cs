@@ -334,7 +334,7 @@ public class Hittable : MonoBehaviour
 			en.died = true;
 			en.SeeMyDeadBody();
 			if (TPSGameController.instance) {
-				if(TPSGameController.instance.enemiesDropBulletsMax > 0){
+				if(TPSGameController.instance.enemiesDropBulletsMax > 0 || stabbedKnives > 0){
 					// Random.Range with ints excludes the max, hence the +1 so the maximum count
 					// can drop; the float cast is truncated.
 					int dropBulletCount = (int)Random.Range(TPSGameController.instance.enemiesDropBulletsMin, TPSGameController.instance.enemiesDropBulletsMax + 1);

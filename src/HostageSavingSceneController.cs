@@ -117,10 +117,11 @@ public class HostageSavingSceneController : MonoBehaviour
 				bool isGoodForPre = false;
 				EnemySpawnPoint epSP = null;
 				Debug.Log ("SPs: " + TPSGameController.instance.pointas.Length);
-				// Keeps drawing spawn points until one is far enough from the player and has floor
-				// beneath; with no such point, or no player, this never exits.
-				while (!isGoodForPre) {
-					EnemySpawnPoint sp = TPSGameController.instance.pointas [UnityEngine.Random.Range (0, TPSGameController.instance.pointas.Length)];
+				// Tries each spawn point once, from a random one on, until one is far enough from the
+				// player and has floor beneath; with no such point, or no player, no hostage is placed.
+				int firstInd = UnityEngine.Random.Range (0, TPSGameController.instance.pointas.Length);
+				for (int tries = 0; !isGoodForPre && tries < TPSGameController.instance.pointas.Length; tries++) {
+					EnemySpawnPoint sp = TPSGameController.instance.pointas [(firstInd + tries) % TPSGameController.instance.pointas.Length];
 					if (TPSGameController.thePlayer) {
 						float playerDist = (TPSGameController.thePlayer.transform.position - sp.transform.position).magnitude;
 						Debug.Log ("Dist: " + playerDist);
@@ -146,6 +147,9 @@ public class HostageSavingSceneController : MonoBehaviour
 							Debug.Log ("Too Close");
 						}	
 					}
+				}
+				if (!epSP) {
+					return;
 				}
 				GameObject hostageGO = (GameObject)GameObject.Instantiate (hostagePrefab);
 				hostageGO.transform.position = epSP.transform.position;

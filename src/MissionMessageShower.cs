@@ -190,10 +190,10 @@ public class MissionMessageShower : MonoBehaviour {
 						if(isIntelMission){
 							missionMessage+=": ";
 							missionMessage+=LocalizationManager.instance.GetLocalizedValue(nameKey)+".";
-							missionMessage+="\n\n";
-							missionMessage+=LocalizationManager.instance.GetLocalizedValue(descKey)+".";
+							if(!isFromMap) missionMessage+="\n\n";
+							if(!isFromMap) missionMessage+=LocalizationManager.instance.GetLocalizedValue(descKey)+".";
 							//Intel notice purposes
-							if(TPSGameController.instance){
+							if(TPSGameController.instance && !isFromMap){
 								// Set only when the full mission text was shown.
 								TPSGameController.instance.isIntelNoticed = true;
 							}
@@ -252,8 +252,7 @@ public class MissionMessageShower : MonoBehaviour {
 	}//ShowMessage
 
 	void OnTriggerEnter(Collider other) {
-		// Throws if thePlayer is null, since it is not checked here.
-		if(other.gameObject == TPSGameController.thePlayer.gameObject){
+		if(TPSGameController.thePlayer && other.gameObject == TPSGameController.thePlayer.gameObject){
 
 			ShowMyMessage(false);
 		}

@@ -147,9 +147,8 @@ public class MissionStarter : MonoBehaviour {
 
 				
 			}
-			// Counts as the new intel mission only while intel is within 2 above the requirement,
-			// e.g. required 5 takes intel 5 or 6.
-			if(requiredIntel>0 && TheGame.instance.intel >= requiredIntel && TheGame.instance.intel < requiredIntel + 2){	
+			// Counts as the intel mission once intel meets the requirement.
+			if(requiredIntel>0 && TheGame.instance.intel >= requiredIntel){	
 				// Delayed, presumably so the controller is ready before it is registered.
 				Invoke("SetMeAsIntelMissionStarter",2f);
 			}else 
@@ -290,7 +289,7 @@ public class MissionStarter : MonoBehaviour {
 	}//trigger
 	
 	void OnTriggerExit (Collider other) {
-		if (other.gameObject == TPSGameController.thePlayer.gameObject) {
+		if (TPSGameController.thePlayer && other.gameObject == TPSGameController.thePlayer.gameObject) {
 			if(TPSGameController.thePlayer.goToMissionButton){
 				TPSGameController.thePlayer.goToMissionButton.gameObject.SetActive (false);
 			}

@@ -84,7 +84,7 @@ public class StartupManager : MonoBehaviour {
         }
 
         // Wait until locaman is ready
-        while (!LocalizationManager.instance.GetIsReady())
+        while (LocalizationManager.instance != null && !LocalizationManager.instance.GetIsReady())
         {
             Debug.Log("Loc Manager Not Ready!");
             yield return null;

@@ -15,8 +15,7 @@ public class SymmetricTrigger : MonoBehaviour {
 	
 	void OnTriggerEnter (Collider other) {
 		
-		// Throws if thePlayer is null.
-		if (other.gameObject == TPSGameController.thePlayer.gameObject) {
+		if (TPSGameController.thePlayer && other.gameObject == TPSGameController.thePlayer.gameObject) {
 			Triggerer[] triggerers = GetComponents<Triggerer>();
 			foreach(Triggerer trg in triggerers){
 				trg.Perform();
@@ -25,7 +24,7 @@ public class SymmetricTrigger : MonoBehaviour {
 	}//trigger
 	
 	void OnTriggerExit (Collider other) {
-		if (other.gameObject == TPSGameController.thePlayer.gameObject) {
+		if (TPSGameController.thePlayer && other.gameObject == TPSGameController.thePlayer.gameObject) {
 			Triggerer[] triggerers = GetComponents<Triggerer>();
 			foreach(Triggerer trg in triggerers){
 				trg.ReversePerform();

@@ -311,7 +311,7 @@ public class TPSGameController : MonoBehaviour
             {
                 if (thePlayer.civilians.Count > 0)
                 {
-                    int x = UnityEngine.Random.Range(0, thePlayer.civilians.Count - 1);
+                    int x = UnityEngine.Random.Range(0, thePlayer.civilians.Count);
                     Civilian chosenCivil = thePlayer.civilians[x];
                     if (chosenCivil && chosenCivil.canHaveRandomMissions)
                     {
@@ -837,7 +837,7 @@ public class TPSGameController : MonoBehaviour
             {
                 if (TheGame.instance.lastEnteredSceneFileName.Equals("Scenes/RamiGangScene"))
                 {
-                    Debug.Log("POSTING " + GangSceneController.instance.currentGangIndex + 1);
+                    Debug.Log("POSTING " + (GangSceneController.instance.currentGangIndex + 1));
                     Social.ReportScore(GangSceneController.instance.currentGangIndex + 1, "LEADERBOARD_ID_PLACEHOLDER_1", (bool success) =>
                     {
                         if (success)
@@ -852,7 +852,7 @@ public class TPSGameController : MonoBehaviour
                 }
                 else if (TheGame.instance.lastEnteredSceneFileName.Equals("Scenes/SamatyaGangScene"))
                 {
-                    Debug.Log("POSTING " + GangSceneController.instance.currentGangIndex + 1);
+                    Debug.Log("POSTING " + (GangSceneController.instance.currentGangIndex + 1));
                     Social.ReportScore(GangSceneController.instance.currentGangIndex + 1, "LEADERBOARD_ID_PLACEHOLDER_2", (bool success) =>
                     {
                         if (success)
@@ -1892,7 +1892,7 @@ public class TPSGameController : MonoBehaviour
             else if (enteredCommand.Equals("dsbllghts"))
             {
                 GameObject[] trees = GameObject.FindGameObjectsWithTag("Light");
-                tmpObjectList = trees;
+                tmpLightList = trees;
                 for (int j = 0; j < trees.Length; j++)
                 {
                     trees[j].SetActive(false);
@@ -1900,7 +1900,7 @@ public class TPSGameController : MonoBehaviour
             }
             else if (enteredCommand.Equals("enbllghts"))
             {
-                GameObject[] trees = tmpObjectList;
+                GameObject[] trees = tmpLightList;
                 for (int j = 0; j < trees.Length; j++)
                 {
                     trees[j].SetActive(true);
@@ -1910,46 +1910,46 @@ public class TPSGameController : MonoBehaviour
             {
                 thePlayer.ShowNotification(null, "Gun: Dmg:"+playerGunner.gunDamage+", Rng:"+playerGunner.gunRange+", Noi:"+playerGunner.gunSoundRange);
             }
-            else if (enteredCommand.Substring(0, 7).Equals("civdist"))
+            else if (enteredCommand.StartsWith("civdist"))
             {
                 int distNew = int.Parse(enteredCommand.Substring(8));
                 instance.civilianDistanceSquared = distNew*distNew;
                 Debug.Log("NewDist = " + distNew+" ("+instance.civilianDistanceSquared+")");
             }
-            else if (enteredCommand.Substring(0, 7).Equals("camdist"))
+            else if (enteredCommand.StartsWith("camdist"))
             {
                 int distNew = int.Parse(enteredCommand.Substring(8));
                 Camera.main.farClipPlane = distNew;
                 Debug.Log("NewDist = " + distNew);
             }
-            else if (enteredCommand.Substring(0, 7).Equals("rlcsfnd"))
+            else if (enteredCommand.StartsWith("rlcsfnd"))
             {
                 int i = int.Parse(enteredCommand.Substring(8));
                 TheGame.instance.chapterRelicsFound[SceneLoader.instance.lastEnteredChapter] = i;
             }
-            else if (enteredCommand.Substring(0, 7).Equals("gngstkn"))
+            else if (enteredCommand.StartsWith("gngstkn"))
             {
                 int i = int.Parse(enteredCommand.Substring(8));
                 TheGame.instance.chapterGangsCleared[SceneLoader.instance.lastEnteredChapter] = i;
             }
-            else if (enteredCommand.Substring(0, 7).Equals("prkrsdn"))
+            else if (enteredCommand.StartsWith("prkrsdn"))
             {
                 int i = int.Parse(enteredCommand.Substring(8));
                 TheGame.instance.chapterParkoursDone[SceneLoader.instance.lastEnteredChapter] = i;
             }
-            else if (enteredCommand.Substring(0, 7).Equals("camangl"))
+            else if (enteredCommand.StartsWith("camangl"))
             {
                 int distNew = int.Parse(enteredCommand.Substring(8));
                 Camera.main.fieldOfView = distNew;
                 Debug.Log("NewFoW = " + distNew);
             }
-            else if (enteredCommand.Substring(0, 5).Equals("tmscl"))
+            else if (enteredCommand.StartsWith("tmscl"))
             {
                 float c = float.Parse(enteredCommand.Substring(6));
                 targetedTimeScale = c;
                 mustReturnToNormalMotion = false;
             }
-            else if (enteredCommand.Substring(0, 5).Equals("gnrng"))
+            else if (enteredCommand.StartsWith("gnrng"))
             {
                 float c = float.Parse(enteredCommand.Substring(6));
                 if (playerGunner)
@@ -1959,7 +1959,7 @@ public class TPSGameController : MonoBehaviour
                     UpdateDeactivationDistanceForGunRanges();
                 }
             }
-            else if (enteredCommand.Substring(0, 5).Equals("gmmny"))
+            else if (enteredCommand.StartsWith("gmmny"))
             {
                 float c = float.Parse(enteredCommand.Substring(6));
                 int c2 = (int)c;
@@ -1971,7 +1971,7 @@ public class TPSGameController : MonoBehaviour
                 }
 
             }
-            else if (enteredCommand.Substring(0, 5).Equals("gvmxp"))
+            else if (enteredCommand.StartsWith("gvmxp"))
             {
                 float c = float.Parse(enteredCommand.Substring(6));
                 int c2 = (int)c;
@@ -1979,7 +1979,7 @@ public class TPSGameController : MonoBehaviour
                 thePlayer.UpdateExperText();
             }
 
-            else if (enteredCommand.Substring(0, 5).Equals("rsltn"))
+            else if (enteredCommand.StartsWith("rsltn"))
             {
                 float c = float.Parse(enteredCommand.Substring(6));
                 Resolution r = Screen.currentResolution;
@@ -1993,7 +1993,8 @@ public class TPSGameController : MonoBehaviour
         thePlayer.PauserButtonClicked();
     }
 
-    private GameObject[] tmpObjectList;
+    private GameObject[] tmpObjectList = new GameObject[0];
+    private GameObject[] tmpLightList = new GameObject[0];
 
     public void HandleAdFailure()
     {

@@ -26,9 +26,7 @@ public class TriggeredPauserMessage : MonoBehaviour {
 	
 
 	void OnTriggerEnter (Collider other) {
-		// Reads thePlayer before the player check, so a null player throws even for other-object
-		// triggers.
-		if(isTriggeredByPlayer && other.gameObject == TPSGameController.thePlayer.gameObject){
+		if(isTriggeredByPlayer && TPSGameController.thePlayer && other.gameObject == TPSGameController.thePlayer.gameObject){
 			DoTrigger();
 		}else
 		if(isTriggeredByOtherObjects){
@@ -43,7 +41,7 @@ public class TriggeredPauserMessage : MonoBehaviour {
 	}//trigger
 
 	void DoTrigger(){
-		if(willShowAMessage){
+		if(willShowAMessage && TPSGameController.thePlayer){
 			if(willPauseTheScreen){
 				TPSGameController.thePlayer.ShowPauserMessage(imageSprite,messageTextKey);
 			}else{

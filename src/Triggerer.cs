@@ -306,9 +306,8 @@ public class Triggerer : MonoBehaviour
         {
             allyToFollowSomething.followedObject = thingToBeFollowed;
         }
-        if (allyToFollowPlayer)
+        if (allyToFollowPlayer && TPSGameController.thePlayer)
         {
-            // Unlike the other player effects, this one does not check that thePlayer exists.
             allyToFollowPlayer.followedObject = TPSGameController.thePlayer.gameObject;
         }
         if (gunnerToFillExtraBullets)

@@ -149,4 +149,21 @@ public class AiTests : GameTest
         Assert.True(e.meHittable.hitPoints < 30);
         Assert.Empty(EngineDriver.Errors);
     }
+
+    [Fact]
+    public void FollowThePlayerEffectWithNoPlayerLeavesTheAllyAndTheOtherEffectsRun()
+    {
+        Ally ally = Object.Instantiate(AllyPrefab(), new Vector3(20, 0, 0), Quaternion.identity).GetComponent<Ally>();
+        ally.meGunner.extraBulletCount = 0;
+        GameObject crate = Box("Crate", "BulletTargetLayer", new Vector3(0, 1, 5), Vector3.one);
+        Hittable h = crate.AddComponent<Hittable>();
+        Triggerer t = crate.AddComponent<Triggerer>();
+        t.allyToFollowPlayer = ally;
+        t.gunnerToFillExtraBullets = ally.meGunner;
+        Frames(1);
+        h.ReceiveDamage(h.hitPoints + 1);
+        Assert.Null(ally.followedObject);
+        Assert.Equal(ally.meGunner.extraBulletCountMax, ally.meGunner.extraBulletCount);
+        Assert.Empty(EngineDriver.Errors);
+    }
 }

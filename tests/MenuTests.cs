@@ -11,11 +11,11 @@ public class MenuTests : GameTest
     MainMenuController menu;
 
     // The startup scene: SceneLoader, LocalizationManager, GPGController and StartupManager.
-    static void Boot()
+    static void Boot(bool withLocalization = true)
     {
         GameObject[] objects = { Inactive("SceneLoader"), Inactive("LocalizationManager"), Inactive("GPGController"), Inactive("StartupManager") };
         objects[0].AddComponent<SceneLoader>();
-        objects[1].AddComponent<LocalizationManager>();
+        if (withLocalization) objects[1].AddComponent<LocalizationManager>();
         objects[2].AddComponent<GPGController>();
         objects[3].AddComponent<StartupManager>();
         foreach (GameObject go in objects) go.SetActive(true);
@@ -123,6 +123,14 @@ public class MenuTests : GameTest
         Assert.True(StartupManager.isFirstOpening);
         Assert.Equal(0, TheGame.instance.akce);
         Assert.Empty(TheGame.instance.completedScenes);
+        Assert.Equal("Scenes/MainMenuScene", SceneManager.GetActiveScene().path);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
+    public void Boot_WithoutALocalizationManager_StillLoadsTheMainMenu()
+    {
+        Boot(false);
         Assert.Equal("Scenes/MainMenuScene", SceneManager.GetActiveScene().path);
         Assert.Empty(EngineDriver.Errors);
     }

@@ -130,6 +130,17 @@ public class ShopTests : GameTest
     }
 
     [Fact]
+    public void GunShop_OnASaveWithNoGunId_ShowsTheFreeGunAsOwned()
+    {
+        Loader();
+        new TheGame { lastUsedGunItemID = null }.SaveTheGame(false);
+        shop = Shop();
+        Assert.Equal("Owned", shop.gunPriceText.text);
+        Assert.True(shop.equipButton.gameObject.activeSelf);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
     public void GunShop_StatBarsAreSharesOfTheStrongestGun()
     {
         SceneLoader loader = Loader();

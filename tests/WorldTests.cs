@@ -341,6 +341,21 @@ public class WorldTests : GameTest
     }
 
     [Fact]
+    public void NoHostageIsPlacedWhenEverySpawnPointIsNearThePlayer()
+    {
+        GameScene s = Gameplay();
+        Spawner(new Vector3(0, 0, 100));
+        GameObject go = Inactive("HostageScene");
+        HostageSavingSceneController h = go.AddComponent<HostageSavingSceneController>();
+        h.hostagePrefabs = new[] { AiTests.AllyPrefab() };
+        go.SetActive(true);
+        s.Start();
+        Seconds(0.5f);
+        Assert.Null(h.hostageOfThisMission);
+        Assert.Empty(EngineDriver.Errors);
+    }
+
+    [Fact]
     public void HostageMissionEndsWhenAllEnemiesDie()
     {
         GameScene s = Gameplay();
