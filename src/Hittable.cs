@@ -337,7 +337,7 @@ public class Hittable : MonoBehaviour
 				if(TPSGameController.instance.enemiesDropBulletsMax > 0 || stabbedKnives > 0){
 					// Random.Range with ints excludes the max, hence the +1 so the maximum count
 					// can drop; the float cast is truncated.
-					int dropBulletCount = (int)Random.Range(TPSGameController.instance.enemiesDropBulletsMin, TPSGameController.instance.enemiesDropBulletsMax + 1);
+					int dropBulletCount = Random.Range(TPSGameController.instance.enemiesDropBulletsMin, TPSGameController.instance.enemiesDropBulletsMax + 1);
 					// A box also drops when no bullets rolled but knives are stuck in the body, so
 					// thrown knives can be recovered.
 					if(dropBulletCount > 0 || stabbedKnives > 0){
@@ -346,7 +346,7 @@ public class Hittable : MonoBehaviour
 							dropPoint = hitCenter.transform.position;
 						}
 						if(TPSGameController.instance.enemyDeathDropBox){
-							GameObject boxGO = (GameObject)GameObject.Instantiate(TPSGameController.instance.enemyDeathDropBox, dropPoint, new Quaternion());
+							GameObject boxGO = GameObject.Instantiate(TPSGameController.instance.enemyDeathDropBox, dropPoint, new Quaternion());
 							Collectable col = boxGO.GetComponent<Collectable>();
 							if(col){
 								col.bulletCount = dropBulletCount;
@@ -361,7 +361,7 @@ public class Hittable : MonoBehaviour
 					if(dice < TPSGameController.instance.enemyHealthBoxDropProb){
 						Vector3 healthDropPoint = transform.position + new Vector3(0, 1.8f, 0);
 						if(TPSGameController.instance.enemyDropHealthBoxPrefab){
-							GameObject boxGO = (GameObject)GameObject.Instantiate(TPSGameController.instance.enemyDropHealthBoxPrefab, healthDropPoint, new Quaternion());
+							GameObject boxGO = GameObject.Instantiate(TPSGameController.instance.enemyDropHealthBoxPrefab, healthDropPoint, new Quaternion());
 							Collectable col = boxGO.GetComponent<Collectable>();
 							if(col){
 								col.bulletCount = 0;
@@ -384,8 +384,8 @@ public class Hittable : MonoBehaviour
 								
 								// The same reduction rate applies to experience as to currency; a
 								// rate of 0.25 turns 10 into 7 after truncation.
-								earnedAkce = (int)(((float)earnedAkce) * (1.0f - TPSGameController.instance.adFailureAkceReductionRate));
-								earnedExper = (int)(((float)earnedExper) * (1.0f - TPSGameController.instance.adFailureAkceReductionRate));
+								earnedAkce = (int)(earnedAkce * (1.0f - TPSGameController.instance.adFailureAkceReductionRate));
+								earnedExper = (int)(earnedExper * (1.0f - TPSGameController.instance.adFailureAkceReductionRate));
 							}
 							
 							if(earnedAkce > 0){

@@ -151,7 +151,7 @@ public class HostageSavingSceneController : MonoBehaviour
 				if (!epSP) {
 					return;
 				}
-				GameObject hostageGO = (GameObject)GameObject.Instantiate (hostagePrefab);
+				GameObject hostageGO = GameObject.Instantiate (hostagePrefab);
 				hostageGO.transform.position = epSP.transform.position;
 				UnityEngine.AI.NavMeshAgent navAgent = hostageGO.GetComponent<UnityEngine.AI.NavMeshAgent> ();
 				if (navAgent) {
@@ -177,7 +177,7 @@ public class HostageSavingSceneController : MonoBehaviour
 
 
 				if (hostageControlObjectPrefab) {
-					GameObject hostageControlObj = (GameObject)GameObject.Instantiate (hostageControlObjectPrefab);
+					GameObject hostageControlObj = GameObject.Instantiate (hostageControlObjectPrefab);
 					hostageControlObj.transform.position = hostageGO.transform.position;
 					hostageControlObj.transform.parent = hostageGO.transform;
 					Triggerer trggr = hostageControlObj.GetComponent<Triggerer> ();
@@ -189,7 +189,7 @@ public class HostageSavingSceneController : MonoBehaviour
 				}
 
 				if (hostageDebrisGroupPrefab) {
-					GameObject debrisGO = (GameObject)GameObject.Instantiate (hostageDebrisGroupPrefab);
+					GameObject debrisGO = GameObject.Instantiate (hostageDebrisGroupPrefab);
 					debrisGO.transform.position = hostageGO.transform.position + Vector3.up;
 					debrisGO.transform.rotation = Quaternion.LookRotation (new Vector3 (Random.Range (-1.0f, 1.0f), 0.0f, Random.Range (-1.0f, 1.0f)));
 
@@ -212,7 +212,7 @@ public class HostageSavingSceneController : MonoBehaviour
 
 
 							if (loserPrefab) {
-								GameObject loserGO = (GameObject)GameObject.Instantiate (loserPrefab);
+								GameObject loserGO = GameObject.Instantiate (loserPrefab);
 								loserGO.transform.position = theSP.transform.position;
 
 								UnityEngine.AI.NavMeshAgent navLoser = loserGO.GetComponent<UnityEngine.AI.NavMeshAgent> ();
@@ -241,7 +241,7 @@ public class HostageSavingSceneController : MonoBehaviour
 					if (hitInfo.collider.gameObject.layer == LayerMask.NameToLayer ("FloorLayer")) {									
 						Debug.Log ("Hit for taker");
 
-						GameObject takerGO = (GameObject)GameObject.Instantiate (takerPrefab);
+						GameObject takerGO = GameObject.Instantiate (takerPrefab);
 						takerGO.transform.position = hitInfo.point;
 
 						UnityEngine.AI.NavMeshAgent navTaker = takerGO.GetComponent<UnityEngine.AI.NavMeshAgent> ();

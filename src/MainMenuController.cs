@@ -147,7 +147,7 @@ public class MainMenuController : MonoBehaviour {
 
 		if(GPGController.instance){
 			// GPGController keeps a back reference to this menu; OnDestroy clears it again.
-			GPGController.instance.theMainMenuController = (MainMenuController)(this);
+			GPGController.instance.theMainMenuController = this;
 		}
 
 		if(SceneLoader.instance){
