@@ -104,8 +104,6 @@ public class Gunner : MonoBehaviour {
         }
 
         if (targetHittable) {
-            Vector3 directionToTheTarget = targetHittable.transform.position - this.transform.position;
-            directionToTheTarget.y = 0;
             if (anim) {
                 // With an empty clip, reload is asked for only if spare bullets remain; otherwise
                 // the gunner just stops shooting.
