@@ -82,8 +82,8 @@ public class HostageSavingSceneController : MonoBehaviour
 				// rescued.
 				if (hostageOfThisMission) {
 					Vector3 distObj = startingPointOfHostage - hostageOfThisMission.transform.position;
-					float distOfPlayer = distObj.magnitude;
-					if (distOfPlayer > 80.0f) {
+					float hostageMovedDistance = distObj.magnitude;
+					if (hostageMovedDistance > 80.0f) {
 						if (!endedTheSceneOnce) {
 							endedTheSceneOnce = true;
 							EndTheScene ();

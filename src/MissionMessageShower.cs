@@ -111,15 +111,15 @@ public class MissionMessageShower : MonoBehaviour {
 					
 					// Stays -2 when TheGame or SceneLoader is missing, so testers can tell the
 					// count could not be read.
-					int gangReward = -2;
+					int nextGangNumber = -2;
 					if(TheGame.instance!=null && SceneLoader.instance){
 						// One more than the gangs cleared in the last entered chapter, e.g. 3
 						// cleared shows (-4-).
-						gangReward = TheGame.instance.chapterGangsCleared[SceneLoader.instance.lastEnteredChapter] +1;
+						nextGangNumber = TheGame.instance.chapterGangsCleared[SceneLoader.instance.lastEnteredChapter] +1;
 					}
 					string gangMessage = LocalizationManager.instance.GetLocalizedValue("gang_t");
 					if(StartupManager.isTester){
-						gangMessage = gangMessage+"(-"+gangReward+"-)";
+						gangMessage = gangMessage+"(-"+nextGangNumber+"-)";
 					}
 					if(!isFromMap) gangMessage+="\n\n";
 					if(!isFromMap) gangMessage+=LocalizationManager.instance.GetLocalizedValue("gang_t_desc");
@@ -134,13 +134,13 @@ public class MissionMessageShower : MonoBehaviour {
 				}else
 				if(missionStarter.isParkourRun){
 					
-					int parkourReward = -2;
+					int nextParkourNumber = -2;
 					if(TheGame.instance!=null && SceneLoader.instance){
-						parkourReward = TheGame.instance.chapterParkoursDone[SceneLoader.instance.lastEnteredChapter] +1;
+						nextParkourNumber = TheGame.instance.chapterParkoursDone[SceneLoader.instance.lastEnteredChapter] +1;
 					}
 					string parkourMessage = LocalizationManager.instance.GetLocalizedValue("parkour_t");
 					if(StartupManager.isTester){
-						parkourMessage = parkourMessage+"(-"+parkourReward+"-)";
+						parkourMessage = parkourMessage+"(-"+nextParkourNumber+"-)";
 					}
 					if(!isFromMap) parkourMessage+="\n\n";
 					if(!isFromMap) parkourMessage+=LocalizationManager.instance.GetLocalizedValue("parkour_t_desc");
@@ -214,18 +214,18 @@ public class MissionMessageShower : MonoBehaviour {
 				// Runs for every marker type, after the main message, and adds a second notice
 				// with the first unmet entry requirement.
 				if(SceneLoader.instance && TheGame.instance != null){
-					int requiredGangsCleared = 
+					int gangsCleared = 
 						TheGame.instance.chapterGangsCleared[SceneLoader.instance.lastEnteredChapter];
-					int requiredParkoursDone = 
+					int parkoursDone = 
 						TheGame.instance.chapterParkoursDone[SceneLoader.instance.lastEnteredChapter];
 					// Checked in order gangs, parkours, intel; only the first shortfall is
 					// reported.
-					if(requiredGangsCleared < missionStarter.requiredGangsCleared){
+					if(gangsCleared < missionStarter.requiredGangsCleared){
 						if(TPSGameController.thePlayer){
 							TPSGameController.thePlayer.ShowNotification2(null,LocalizationManager.instance.GetLocalizedValue("to_enter_this_mission")+", "+LocalizationManager.instance.GetLocalizedValue("at_least")+ " "+missionStarter.requiredGangsCleared+" "+ LocalizationManager.instance.GetLocalizedValue("gangs_must_be_handled")+".");
 						}
 					}else
-					if(requiredParkoursDone < missionStarter.requiredParkoursDone){
+					if(parkoursDone < missionStarter.requiredParkoursDone){
 						if(TPSGameController.thePlayer){
 							TPSGameController.thePlayer.ShowNotification2(null,LocalizationManager.instance.GetLocalizedValue("to_enter_this_mission")+", "+LocalizationManager.instance.GetLocalizedValue("at_least")+ " "+missionStarter.requiredParkoursDone+" "+ LocalizationManager.instance.GetLocalizedValue("parkours_must_be_handled")+".");
 						}

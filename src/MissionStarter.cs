@@ -191,15 +191,15 @@ public class MissionStarter : MonoBehaviour {
 	public void PerformPlayerEntered(bool deactivateVisual, bool activateEnterButon){
 		//          ------START-------
 		if(TPSGameController.thePlayer.goToMissionButton && SceneLoader.instance && TheGame.instance != null){
-			int requiredGangsCleared = 
+			int gangsCleared = 
 				TheGame.instance.chapterGangsCleared[SceneLoader.instance.lastEnteredChapter];
-			int requiredParkoursDone = 
+			int parkoursDone = 
 				TheGame.instance.chapterParkoursDone[SceneLoader.instance.lastEnteredChapter];
-			Debug.Log("Cleared: "+requiredParkoursDone+" Required: "+this.requiredParkoursDone);
-			if(requiredGangsCleared < this.requiredGangsCleared){
+			Debug.Log("Cleared: "+parkoursDone+" Required: "+this.requiredParkoursDone);
+			if(gangsCleared < this.requiredGangsCleared){
 				
 			}else
-			if(requiredParkoursDone < this.requiredParkoursDone){
+			if(parkoursDone < this.requiredParkoursDone){
 					
 				
 			}else

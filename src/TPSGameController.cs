@@ -519,10 +519,10 @@ public class TPSGameController : MonoBehaviour
 
                     // pick a random enemy to produce
                     GameObject chosenEnemyPrefab = null;
-                    int x2 = producedEnemyPrefabs.Length;
-                    if (x2 > 0)
+                    int prefabCount = producedEnemyPrefabs.Length;
+                    if (prefabCount > 0)
                     {
-                        chosenEnemyPrefab = producedEnemyPrefabs[Random.Range(0, x2)];
+                        chosenEnemyPrefab = producedEnemyPrefabs[Random.Range(0, prefabCount)];
                     }
 
                     // spawn if the prefab and chosenVector are OK, and if the player is far enough away from it.
@@ -1766,9 +1766,9 @@ public class TPSGameController : MonoBehaviour
                 Vector3 producePosCenter = thePlayer.transform.position + thePlayer.transform.forward.normalized*150.0f;
                 if (producedEnemyPrefabs.Length > 0)
                 {
-                    for (int hey = 0; hey < 20; hey++)
+                    for (int i = 0; i < 20; i++)
                     {
-                        GameObject chosenEnemyPrefab = producedEnemyPrefabs[hey%producedEnemyPrefabs.Length];
+                        GameObject chosenEnemyPrefab = producedEnemyPrefabs[i%producedEnemyPrefabs.Length];
                         if (chosenEnemyPrefab)
                         {
                             Vector3 chosenVector = producePosCenter + new Vector3(Random.Range(50f, -50f), 0, Random.Range(50f, -50f));
@@ -1891,19 +1891,19 @@ public class TPSGameController : MonoBehaviour
             }
             else if (enteredCommand.Equals("dsbllghts"))
             {
-                GameObject[] trees = GameObject.FindGameObjectsWithTag("Light");
-                tmpLightList = trees;
-                for (int j = 0; j < trees.Length; j++)
+                GameObject[] lights = GameObject.FindGameObjectsWithTag("Light");
+                tmpLightList = lights;
+                for (int j = 0; j < lights.Length; j++)
                 {
-                    trees[j].SetActive(false);
+                    lights[j].SetActive(false);
                 }
             }
             else if (enteredCommand.Equals("enbllghts"))
             {
-                GameObject[] trees = tmpLightList;
-                for (int j = 0; j < trees.Length; j++)
+                GameObject[] lights = tmpLightList;
+                for (int j = 0; j < lights.Length; j++)
                 {
-                    trees[j].SetActive(true);
+                    lights[j].SetActive(true);
                 }
             }
             else if (enteredCommand.Equals("stats"))
